@@ -1,0 +1,83 @@
+using System.Collections.Generic;
+
+namespace TELLERAFiles
+{
+    class FileType
+    {
+        protected FileTypes _Value;
+
+        //This database sorts out the file types that can be used.
+        static Dictionary<FileTypes, string> ExtentionDescription;
+        static Dictionary<FileTypes, string> ExtentionText;
+
+        /// <summary>
+        /// Both tables are static, so every FileType shares them and they are filled only on the
+        /// first construction. Description text is whatever the resources returned at that moment.
+        /// </summary>
+        private void Setup()
+        {
+            if (ExtentionText == null)
+            {
+                ExtentionText = new Dictionary<FileTypes, string>
+                {
+                    { FileTypes.ProjectData, ".FPP" },
+                    { FileTypes.ConfigurationData, ".FPE" },
+                };
+            }
+            if (ExtentionDescription == null)
+            {
+                ExtentionDescription = new Dictionary<FileTypes, string>
+                {
+                    //Because we are using a string resource we cannot make this static at the moment
+                    { FileTypes.ProjectData, Fusion_Path_Estimator.Properties.Resources.FileType_ProjectData },
+                    { FileTypes.ConfigurationData, Fusion_Path_Estimator.Properties.Resources.FileType_Connection_Data },
+                };
+
+            }
+        }
+
+        private FileType()
+        {
+            Setup();
+        }
+
+        public FileType(FileTypes Value)
+        {
+            Setup();
+            _Value = Value;
+        }
+
+        /// <summary>
+        /// Null when the type has no entry in the table, because TryGetValue leaves the default.
+        /// </summary>
+        public string Description
+        {
+            get
+            {
+                string retVal;
+                ExtentionDescription.TryGetValue(_Value, out retVal);
+                return retVal;
+            }
+        }
+        /// <summary>
+        /// Null when the type has no entry in the table.
+        /// </summary>
+        public string Extention
+        {
+            get
+            {
+                string retVal;
+                ExtentionText.TryGetValue(_Value, out retVal);
+                return retVal;
+            }
+        }
+
+        public FileTypes Value
+        {
+            get
+            {
+                return _Value;
+            }
+        }
+    }
+}
