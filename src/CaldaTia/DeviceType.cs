@@ -6,6 +6,19 @@ using Fusion_Path_Estimator;
 
 namespace CaldaTia
 {
+    public enum DeviceTypeSettings
+    {
+        None = 0,
+        RLM,
+        Callpoint,
+        DetectorBase,
+        SounderDetectorBase,
+        SounderBase,
+        DualIOUnit,
+        RemoteIndicator,
+        DoorControl
+    }
+
     public class DeviceTypeSetting : BasicDescriptionLookup<DeviceTypeSettings>
     {
         /// <summary>

@@ -5,6 +5,12 @@ using Fusion_Path_Estimator;
 
 namespace CaldaTia
 {
+    public enum DistanceUnits
+    {
+        Meters = 0,
+        Feet
+    }
+
     public class DistanceUnitsSetting : BasicDescriptionLookup<DistanceUnits>
     {
         /// <summary>

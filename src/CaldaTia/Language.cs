@@ -5,6 +5,22 @@ using Fusion_Path_Estimator;
 
 namespace CaldaTia
 {
+    public enum Languages
+    {
+        EN,
+        ES,
+        SV,
+        NL,
+        DE,
+        NN,
+        DA,
+        IT,
+        PL,
+        PT,
+        FI,
+        FR_BE
+    }
+
     public class LanguageSetting : BasicDescriptionLookup<Languages>
     {
         /// <summary>

@@ -5,6 +5,15 @@ using Fusion_Path_Estimator;
 
 namespace CaldaTia
 {
+    public enum SignalSetting
+    {
+        Invalid,
+        Unknown,
+        Offline,
+        LowSignal,
+        GoodSignal
+    }
+
     public class SignalState : BasicDescriptionLookup<SignalSetting>
     {
         /// <summary>

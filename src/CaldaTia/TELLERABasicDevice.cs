@@ -1,7 +1,7 @@
 using TELLERA_System;
 using TELLERA_System.TELLERA_System_Structure;
 using Fusion_Path_Estimator;
-using Fusion_Path_Estimator.MenuStructure;
+using static Fusion_Path_Estimator.MenuStructure;
 using Fusion_Path_Estimator.Properties;
 using System;
 using System.Collections.Generic;

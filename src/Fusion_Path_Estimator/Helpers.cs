@@ -1,4 +1,5 @@
 using System;
+using CaldaTia;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
@@ -259,6 +260,11 @@ namespace Fusion_Path_Estimator
         {
             // Only the code survives; Message and Title are dropped.
             return Code.ErrorCode;
+        }
+
+        public static implicit operator ushort(TELLERAException Code)
+        {
+            return (ushort)Code.ErrorCode;
         }
     }
 }

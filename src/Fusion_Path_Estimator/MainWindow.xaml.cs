@@ -16,7 +16,6 @@ using System.Windows.Input;
 using CaldaTia;
 using ResultCode = CaldaTia.ResultCode;
 using DeviceTypeSettings = CaldaTia.DeviceTypeSettings;
-using DeviceClasses = CaldaTia.DeviceClasses;
 
 namespace Fusion_Path_Estimator
 {

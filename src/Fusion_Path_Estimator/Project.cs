@@ -7,10 +7,9 @@ namespace Fusion_Path_Estimator {
     using System.Xml;
     using System.Xml.Serialization;
 
-    using Fusion_Path_Estimator.EMSBLE;
     using Fusion_Path_Estimator.UIComponents.WPF;
 
-    using static Fusion_Path_Estimator.TELLERAFiles;
+    using TELLERAFiles;
     using static Fusion_Path_Estimator.Properties.Resources;
     using static Fusion_Path_Estimator.UIComponents.WPF.TELLERAMessageBox;
 
@@ -586,7 +585,7 @@ namespace Fusion_Path_Estimator {
             // Without recorded changes the answer is No and the user is never asked.
             if (Updated) {
                 // ask user if they want to save the changes or not
-                return MainWindow.TheMainWindow.GetUserResponse(WantToSaveChanges, WarningMessage_000, MessageBoxButton.YesNoCancel);
+                return (DialogResult)MainWindow.TheMainWindow.GetUserResponse(WantToSaveChanges, WarningMessage_000, MessageBoxButton.YesNoCancel);
             }
             return DialogResult.No;
         }

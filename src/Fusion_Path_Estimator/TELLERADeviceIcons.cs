@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Drawing.Printing;
 using System.Windows.Media.Imaging;
-using static Fusion_Path_Estimator.CaldaTia.DoorController;
+using CaldaTia;
 
 namespace Fusion_Path_Estimator
 {

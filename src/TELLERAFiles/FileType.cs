@@ -2,6 +2,12 @@ using System.Collections.Generic;
 
 namespace TELLERAFiles
 {
+    public enum FileTypes
+    {
+        ProjectData,
+        ConfigurationData
+    }
+
     class FileType
     {
         protected FileTypes _Value;

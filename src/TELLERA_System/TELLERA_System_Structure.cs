@@ -1,4 +1,5 @@
 using System;
+using CaldaTia;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
@@ -8,13 +9,8 @@ using Fusion_Path_Estimator;
 
 namespace TELLERA_System
 {
-    public class TELLERA_System_Structure
+    namespace TELLERA_System_Structure
     {
-        public TELLERA_System_Structure()
-        {
-
-        }
-
         /// <summary>
         /// The zone list and the limit are static, so every accessor reads whatever the most recent
         /// ZoneList constructor built.

@@ -14,7 +14,6 @@ using System.Windows.Media.Effects;
 using System.Windows.Media.Imaging;
 using System.Windows.Shapes;
 using Fusion_Path_Estimator.Properties;
-using Output;
 using Timer = System.Timers.Timer;
 
 namespace Fusion_Path_Estimator.UIComponents.WPF;
