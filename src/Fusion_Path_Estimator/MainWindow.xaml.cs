@@ -363,6 +363,9 @@ namespace Fusion_Path_Estimator
             onRequestOpenNotification += new RequestOpenNotificationDelegate(this.RequestOpen);
             onRequestCloseNotification += new RequestCloseNotificationDelegate(this.RequestClose);
 
+            TheProject.OnMenuBarVisibleRequest += TheProject_OnMenuBarVisibleRequest;
+            TheProject.OnConfigSaved += TheProject_OnConfigSaved;
+
             try
             {
                 string s;
@@ -527,6 +530,27 @@ namespace Fusion_Path_Estimator
             // " separator is dropped as well.
             this.Title = "Fusion Path Estimator           " + ProjectName + ((ProjectName == null) ? "" : ":  ") + System.IO.Path.GetFileNameWithoutExtension(FileName) + (changed ? "   *" : "");
 		}
+
+        /// <summary>
+        /// A save clears the "*" from the title.
+        /// </summary>
+        private void TheProject_OnConfigSaved()
+        {
+            SetTitle(TheProject.TheConfig.ProjectName, TheProject.TheConfig.ConfigFilename, TheProject.TheConfig.IsDirty);
+        }
+
+        /// <summary>
+        /// Shows or hides the menu bars: the add-device bar, the File and Help strips and the recycle
+        /// bin. Hidden keeps their space, so the work area does not resize.
+        /// </summary>
+        private void TheProject_OnMenuBarVisibleRequest(bool Value)
+        {
+            Visibility visibility = Value ? Visibility.Visible : Visibility.Hidden;
+            BottomMenuDock.Visibility = visibility;
+            MainPageFileMenu.Visibility = visibility;
+            MenuScreenSwitch.Visibility = visibility;
+            RecycleBin.SetVisibility(visibility);
+        }
 
 
         private void TheConfig_onNewProject()
@@ -1042,6 +1066,23 @@ namespace Fusion_Path_Estimator
 
         #region Privat Methods
 
+        /// <summary>
+        /// Configures NewView, shows it in the work area and records it as the current view. The
+        /// view it replaces is disposed; the TheCurrentView setter already does that when the two
+        /// differ in type.
+        /// </summary>
+        public void EnableView(TELLERAWorkArea NewView)
+        {
+            NewView.SetConfiguration(TheProject, TheProject.TheConfig);
+
+            if (TheCurrentView != null && TheCurrentView.GetType() == NewView.GetType())
+                TheCurrentView.Dispose(true);
+
+            TheCurrentView = NewView;
+            _CurrentWorkArea = NewView;
+            TheWorkArea = NewView;
+            WorkArea.Child = NewView;
+        }
        
         /// <summary>
         /// Routes through onRequestOpenNotification, which the constructor points at RequestOpen.
@@ -1239,6 +1280,7 @@ namespace Fusion_Path_Estimator
                         }
                         break;
 
+                    case (MenuStructure.MenuEvents.SaveProject):
                     case (MenuStructure.MenuEvents.SaveConfig):
                         TheProject.Save();
                         break;
@@ -1585,6 +1627,10 @@ namespace Fusion_Path_Estimator
             // Removes only the most recently added notification.
             if (NotificationWorkArea.Children.Count > 0)
                 NotificationWorkArea.Children.RemoveAt(NotificationWorkArea.Children.Count - 1);
+
+            // With no notification left, the area must not stay hit-testable over the work area.
+            if (NotificationWorkArea.Children.Count == 0)
+                NotificationArea.Background = null;
 
             sb = null;
 

@@ -736,11 +736,11 @@ namespace Fusion_Path_Estimator
                     MenuDictionary.Add(Event, Properties.Resources.ResourceManager.GetString(Description));
                 }
                 SetupMenuItem(Description, Sublevel, Event, enabled);
-                // Takes the highlight image from MenuScreenSwitch.Img_Button2_overlay2 instead of
+                // Takes the highlight image from Img_Button2_overlay2 instead of
                 // composing one. All other state images stay null.
                 if (IsSquare)
                 {
-                    TheHighLiteButton = MenuScreenSwitch.Img_Button2_overlay2.GetImage();
+                    TheHighLiteButton = Img_Button2_overlay2.GetImage();
                 }
                 Image = icon;
                 ImageFileName = ImageName;

@@ -210,12 +210,13 @@ namespace Fusion_Path_Estimator {
         ///     Save configuration
         /// </summary>
         public void Save() {
-            // Only null triggers the name prompt. An empty name is passed to Save(string)
-            // unchanged.
-            if (ProjectFilename != null) {
-                Save(ProjectFilename);
+            // A configuration still under the placeholder name is asked for a name first, and
+            // for leave to overwrite a file of that name. Any other is written to its own file,
+            // the one Save(string) has SaveConfig write.
+            if (!TheConfig.IsDefaultName) {
+                Save(Path.Combine(TheConfig.FilePath, TheConfig.ConfigFilename));
             } else {
-                _ = SaveAs();
+                _ = SaveAs(true);
             }
         }
 
@@ -432,11 +433,13 @@ namespace Fusion_Path_Estimator {
         }
 
         /// <summary>
-        ///     Save configuration file with new filename returns false if reply is Cancel.
+        ///     Save configuration under the given full file name.
         /// </summary>
         public bool SaveAs(string filename) {
-            ProjectFilename = filename;
-            return SaveAs(ProjectFilename);
+            TheConfig.FilePath = Path.GetDirectoryName(filename);
+            TheConfig.ConfigFilename = Path.GetFileName(filename);
+            Save(filename);
+            return true;
         }
 
         /// <summary>

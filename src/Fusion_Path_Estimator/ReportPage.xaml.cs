@@ -19,22 +19,22 @@ namespace Fusion_Path_Estimator
             GridLayout.Height = printer.PrintableAreaHeight;
             foreach (PrintLine PL in TextToPrint)
             {
+                TextBlock NewLine = new TextBlock();
+                NewLine.Margin = new Thickness(PL.Indent * 10, 0, 0, 0);
+                NewLine.HorizontalAlignment = HorizontalAlignment.Left;
+                NewLine.VerticalAlignment = VerticalAlignment.Top;
+                NewLine.Height = 25;
+                // Width shrinks by the 10-per-level indent margin so the right edge stays at
+                // 800; indent 2 gives margin 20 and width 780.
+                NewLine.Width = 800 - (PL.Indent * 10);
+                NewLine.Text = PL.Text;
+                NewLine.FontFamily = new FontFamily("Verdana");
+                NewLine.FontSize = 14;
                 if (PL.IsHeader)
                 {
-                    TextBlock NewLine = new TextBlock();
-                    NewLine.Margin = new Thickness(PL.Indent * 10, 0, 0, 0);
-                    NewLine.HorizontalAlignment = HorizontalAlignment.Left;
-                    NewLine.VerticalAlignment = VerticalAlignment.Top;
-                    NewLine.Height = 25;
-                    // Width shrinks by the 10-per-level indent margin so the right edge stays at
-                    // 800; indent 2 gives margin 20 and width 780.
-                    NewLine.Width = 800 - (PL.Indent * 10);
-                    NewLine.Text = PL.Text;
-                    NewLine.FontFamily = new FontFamily("Verdana");
-                    NewLine.FontSize = 14;
                     NewLine.FontWeight = FontWeights.Bold;
-                    ReportLines.Children.Add(NewLine);
                 }
+                ReportLines.Children.Add(NewLine);
             }
         }
     }

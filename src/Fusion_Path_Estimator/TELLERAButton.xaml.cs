@@ -1,6 +1,7 @@
 using System;
 using System.CodeDom.Compiler;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Timers;
@@ -503,10 +504,53 @@ namespace Fusion_Path_Estimator
 
 
 
+        /// <summary>
+        /// Composes a button image: the background in TheColour, the shine over it and the icon (if
+        /// any) on top, drawn in IconColourOverride when that colour's alpha is not 0, at
+        /// IconOpacity (255 is opaque). The render is encoded as PNG into the returned image.
+        /// </summary>
         public static BitmapImage CreateImage(Color TheColour, BitmapImage _BackgroundImage, BitmapImage _ShineImage, BitmapImage _IconImage, Color IconColourOverride, byte IconOpacity)
         {
+            ConvertImagetoBytes(_BackgroundImage, out ImageDetails background);
+            RenderImage(background, out WriteableBitmap tinted, TheColour.R, TheColour.G, TheColour.B);
+            Rect area = new Rect(0, 0, tinted.PixelWidth, tinted.PixelHeight);
 
-            return null;
+            DrawingVisual visual = new DrawingVisual();
+            using (DrawingContext dc = visual.RenderOpen())
+            {
+                dc.DrawImage(tinted, area);
+                dc.DrawImage(_ShineImage, area);
+                if (_IconImage != null)
+                {
+                    BitmapSource icon = _IconImage;
+                    if (IconColourOverride.A != 0)
+                    {
+                        ConvertImagetoBytes(_IconImage, out ImageDetails iconDetails);
+                        RenderImage(iconDetails, out WriteableBitmap recoloured, IconColourOverride.R, IconColourOverride.G, IconColourOverride.B);
+                        icon = recoloured;
+                    }
+                    dc.PushOpacity(IconOpacity / 255.0);
+                    dc.DrawImage(icon, area);
+                    dc.Pop();
+                }
+            }
+
+            RenderTargetBitmap render = new RenderTargetBitmap(tinted.PixelWidth, tinted.PixelHeight, 96, 96, PixelFormats.Pbgra32);
+            render.Render(visual);
+            PngBitmapEncoder encoder = new PngBitmapEncoder();
+            encoder.Frames.Add(BitmapFrame.Create(render));
+
+            BitmapImage result = new BitmapImage();
+            using (MemoryStream stream = new MemoryStream())
+            {
+                encoder.Save(stream);
+                stream.Position = 0;
+                result.BeginInit();
+                result.CacheOption = BitmapCacheOption.OnLoad;
+                result.StreamSource = stream;
+                result.EndInit();
+            }
+            return result;
         }
 
 

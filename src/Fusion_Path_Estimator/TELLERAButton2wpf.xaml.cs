@@ -427,7 +427,7 @@ namespace Fusion_Path_Estimator
 
         public static BitmapImage CreateImage(Color TheColour, BitmapImage _BackgroundImage, BitmapImage _ShineImage, BitmapImage _IconImage, Color IconColourOverride, byte IconOpacity)
         {
-            return null;
+            return TELLERAButton.CreateImage(TheColour, _BackgroundImage, _ShineImage, _IconImage, IconColourOverride, IconOpacity);
         }
 
         #endregion

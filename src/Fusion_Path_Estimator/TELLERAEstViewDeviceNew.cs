@@ -154,6 +154,8 @@ namespace Fusion_Path_Estimator
 				ShowDetails.Visibility = Visibility.Collapsed;
             if (Device.DeviceType.Value == DeviceTypeSettings.RLM)
                 DeviceImage.AllowDrop = true;
+            ShrinkExpand.Content = Device.IsExpanded ? "-" : "+";
+            Ellipses.OnClick += Ellipses_OnClick;
         }
 
         /// <summary>
@@ -679,6 +681,7 @@ namespace Fusion_Path_Estimator
 		{
 			UiServices.SetBusyState();
 
+			Device.IsExpanded = !Device.IsExpanded;
 			MainWindow.TheMainWindow.EnableView(new TELLERAEstimateViewLinkBudget(null, false));
 
 		}

@@ -232,7 +232,9 @@ namespace Fusion_Path_Estimator
     readonly CaldaTia.TELLERABasicDevice ViewDevice;
     readonly bool OpenDetails;
     bool Intialised;
-    private const int VERTICAL_INCREMENT = 20;
+    // With the 40-pixel device image a row is 140 high, the height of a path box, so the box of one
+    // row does not cover the text box and plus ring of the box above.
+    private const int VERTICAL_INCREMENT = 100;
     public TELLERAEstimateViewLinkBudget(CaldaTia.TELLERABasicDevice viewdevice = null, bool opendetails = false)
     {
       InitializeComponent();
@@ -341,6 +343,9 @@ namespace Fusion_Path_Estimator
 
       VB1.Width = MainWindow.Workarea_Width;
       VB1.Height = MainWindow.Workarea_Height;
+      // The scroller clips to its content's width, and a canvas has none of its own: this spans the
+      // scale and a device tile at its right end.
+      EstCanvas.Width = Area.Width + 80;
 
       this.Ranges = new RangeSettings();
 
@@ -1053,7 +1058,7 @@ namespace Fusion_Path_Estimator
 
     /// <summary>
     /// Stacks parents by loop address, each followed by its children. Y grows by image height plus
-    /// VERTICAL_INCREMENT, so with 40-pixel images rows fall at 10, 70 and 130. After a non-RLM
+    /// VERTICAL_INCREMENT, so with 40-pixel images rows fall at 10, 150 and 290. After a non-RLM
     /// parent, X resets to the MIN_LOSS position for its children. An RLM parent leaves X as it
     /// was.
     /// </summary>

@@ -178,7 +178,7 @@ namespace Fusion_Path_Estimator.UIComponents.WPF
 				TreeViewItem firstlayerasTVI = (TreeViewItem)FolderTreeView.Items[x];
 				for (int y = 0; y < firstlayerasTVI.Items.Count; y++)
 				{
-					FolderTreeViewItem secondlayerasTVI = (FolderTreeViewItem)firstlayerasTVI.Items[y];
+					FolderTreeViewItem secondlayerasTVI = firstlayerasTVI.Items[y] as FolderTreeViewItem;
 					if (secondlayerasTVI != null)
 					{
 						if (secondlayerasTVI.GetType() == typeof(FolderTreeViewItem))
@@ -349,7 +349,6 @@ namespace Fusion_Path_Estimator.UIComponents.WPF
 									thisfile.MouseDoubleClick += FileNode_MouseDoubleClick;
 									var fullpath = file.FullName;
 									FileName = Path.GetFileNameWithoutExtension(fullpath);
-									thisfile.MouseDoubleClick += fi_node_MouseDoubleClick;
 									thisfile.ToolTip = FileName + "\n" + thisfile._Ident + ": " + thisfile._PanelName;
 									folders.Items.Add(thisfile);
 								}
@@ -418,7 +417,7 @@ namespace Fusion_Path_Estimator.UIComponents.WPF
 									TheDirectory.TheTree = FolderTreeView;
 
 									FileInfo[] thefiles = dir2.GetFiles();
-									var ret = thefiles.Where(file => (file.Attributes & FileAttributes.Hidden) != FileAttributes.Hidden && (file.Attributes & FileAttributes.System) != FileAttributes.System && file.Extension == ext);
+									var ret = thefiles.Where(file => (file.Attributes & FileAttributes.Hidden) != FileAttributes.Hidden && (file.Attributes & FileAttributes.System) != FileAttributes.System && file.Extension.ToUpper() == ext);
 									var filearray = ret.ToArray();
 
 									if (Mode == BrowserMode.Open || Mode == BrowserMode.SaveConfig || Mode == BrowserMode.SaveNew)
@@ -439,7 +438,6 @@ namespace Fusion_Path_Estimator.UIComponents.WPF
 											thisfile.MouseDoubleClick += FileNode_MouseDoubleClick;
 											var fullpath = file.FullName;
 											var name = Path.GetFileNameWithoutExtension(fullpath);
-											thisfile.MouseDoubleClick += fi_node_MouseDoubleClick;
 											thisfile.ToolTip = name + "\n" + thisfile._Ident + ": " + thisfile._PanelName;
 											TheDirectory.Items.Add(thisfile);
 										}
@@ -485,7 +483,7 @@ namespace Fusion_Path_Estimator.UIComponents.WPF
 
 					if (files.Length != 0)
 					{
-						foreach (FileInfo file in (files.Where(file => (file.Attributes & FileAttributes.Hidden) != FileAttributes.Hidden && (file.Attributes & FileAttributes.System) != FileAttributes.System && file.Extension == ext)).ToArray())
+						foreach (FileInfo file in (files.Where(file => (file.Attributes & FileAttributes.Hidden) != FileAttributes.Hidden && (file.Attributes & FileAttributes.System) != FileAttributes.System && file.Extension.ToUpper() == ext)).ToArray())
 						{
 							FileTreeViewItem fileitem = new FileTreeViewItem()
 							{
@@ -1525,13 +1523,15 @@ namespace Fusion_Path_Estimator.UIComponents.WPF
 
 
 		/// <summary>
-		/// Enter acts as OK, but only while OK is enabled.
+		/// Enter acts as OK, but only while OK is enabled. The key is marked handled so the default
+		/// OK button does not act on the same Enter a second time.
 		/// </summary>
 		private void FolderTreeView_KeyDown(object sender, KeyEventArgs e)
 		{
 			if (e.Key == Key.Enter && OkButton.IsEnabled)
 			{
 				OKButton_Click(null, null);
+				e.Handled = true;
 			}
 		}
 

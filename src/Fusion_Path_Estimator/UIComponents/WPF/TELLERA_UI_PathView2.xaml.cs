@@ -145,6 +145,7 @@ public partial class TELLERA_UI_PathView2 : UserControl
             Content = Fusion_Path_Estimator.Properties.Resources.PathEstimateHint
         };
         this.PlusRing.ToolTip = theText;
+        Ellipses.OnClick += Ellipses_OnClick;
     }
 
     /// <summary>
