@@ -433,6 +433,7 @@ namespace Fusion_Path_Estimator
             {
                 if (FiletoOpen != null && File.Exists(FiletoOpen) && TheProject != null && TheProject.TheConfig != null && TheProject.TheConfig.IsOKToLoseChanges)
                 {
+                    TheProject.TheConfig.onNewProject += new Configuration.NewProjectDelegate(TheConfig_onNewProject);
                     TheProject.TheConfig.OpenNewProject(FiletoOpen);
                     SetTitle(TheProject.TheConfig.ProjectName, TheProject.TheConfig.ConfigFilename, TheProject.TheConfig.IsDirty);
                     EnableView(new TELLERAEstimateViewLinkBudget(null, false));
