@@ -52,5 +52,29 @@ namespace Fusion_Path_Estimator.Tests
             Assert.Equal(9, choices.Count);
             Assert.Equal(Resources.Device_Door_Control_Name, DeviceTypeSetting.GetChoice(DeviceTypeSettings.DoorControl).Description);
         }
+
+        [Theory]
+        [InlineData("es")]
+        [InlineData("sv")]
+        [InlineData("nl-NL")]
+        [InlineData("de")]
+        [InlineData("nn")]
+        [InlineData("da")]
+        [InlineData("it")]
+        [InlineData("pl")]
+        [InlineData("pt-PT")]
+        [InlineData("fi")]
+        [InlineData("fr-BE")]
+        public void EachOfferedLanguageHasItsOwnTextButKeepsTheEnglishData(string culture)
+        {
+            string[] dataKeys = { "PathMaterial_0", "PathMaterial_1", "PathMaterial_8", "PathLossLinkBudget", "PageLabel_NewProject" };
+            string english = Resources.WantToSaveChanges;
+            string[] englishData = System.Array.ConvertAll(dataKeys, Resources.ResourceManager.GetString);
+
+            CultureInfo.CurrentUICulture = CultureInfo.GetCultureInfo(culture);
+
+            Assert.NotEqual(english, Resources.WantToSaveChanges);
+            Assert.Equal(englishData, System.Array.ConvertAll(dataKeys, Resources.ResourceManager.GetString));
+        }
     }
 }
