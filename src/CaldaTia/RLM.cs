@@ -20,10 +20,14 @@ namespace CaldaTia
         private string _ParentName;
 
         /// <summary>
-        /// Because this event hides the base event, handlers added through a base-typed reference
-        /// do not receive it.
+        /// Forwards to the base event, so handlers added through an RLM-typed reference receive
+        /// the location changes that the base class raises.
         /// </summary>
-        public new event DeviceLocationChangedEvent LocationChangedEvent;
+        public new event DeviceLocationChangedEvent LocationChangedEvent
+        {
+            add { base.LocationChangedEvent += value; }
+            remove { base.LocationChangedEvent -= value; }
+        }
 
         public RLM()
         {

@@ -7,6 +7,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
+using System.Globalization;
 using System.Linq;
 using System.Windows;
 using System.Windows.Media.Imaging;
@@ -319,17 +320,16 @@ namespace CaldaTia
 
 
 			/// <summary>
-			/// Nothing is written until a coordinate has been set. The numbers use the current
-			/// culture, so importing under a culture with a different decimal separator fails to
-			/// parse.
+			/// Nothing is written until a coordinate has been set. The numbers use the invariant
+			/// culture, so a file reads back the same under any culture.
 			/// </summary>
 			public void ExportDetailsToXML(XmlTextWriter XMLOutput)
 			{
 				if (PointInitialized)
 				{
 					XMLOutput.WriteStartElement("EstViewCoOrds");
-					XMLOutput.WriteAttributeString("CoordX", _Xposition.ToString());
-					XMLOutput.WriteAttributeString("CoordY", _Yposition.ToString());
+					XMLOutput.WriteAttributeString("CoordX", _Xposition.ToString(CultureInfo.InvariantCulture));
+					XMLOutput.WriteAttributeString("CoordY", _Yposition.ToString(CultureInfo.InvariantCulture));
 					XMLOutput.WriteAttributeString("PathLength", _PathLength.ToString());
 					XMLOutput.WriteEndElement();
 				}
@@ -346,13 +346,13 @@ namespace CaldaTia
 				attrib = XMLInput.GetAttribute("CoordX");
 				if (attrib != null)
 				{
-					_Xposition = double.Parse(attrib);
+					_Xposition = double.Parse(attrib, CultureInfo.InvariantCulture);
 					x_initialised = true;
 				}
 				attrib = XMLInput.GetAttribute("CoordY");
 				if (attrib != null)
 				{
-					_Yposition = double.Parse(attrib);
+					_Yposition = double.Parse(attrib, CultureInfo.InvariantCulture);
 					y_initialised = true;
 				}
 
@@ -414,14 +414,16 @@ namespace CaldaTia
 		}
 
 		/// <summary>
-		/// MemberwiseClone copies references, so the clone shares _Address, EstCoords and the
-		/// obstruction array with this device.
+		/// MemberwiseClone copies references, so the clone shares EstCoords and the obstruction
+		/// array with this device; the address and location-text arrays are copied.
 		/// </summary>
 		public virtual TELLERABasicDevice Clone()
 		{
 			TELLERABasicDevice retDevice = (TELLERABasicDevice)this.MemberwiseClone();
 
 			retDevice._ParentDevice = _ParentDevice;
+			retDevice._Address = (uint[])_Address.Clone();
+			retDevice.LocationTexts = new string[LocationTexts.Length];
 
 			//join the clone to the parent's change event
 			if (retDevice._ParentDevice != null)
@@ -943,7 +945,7 @@ namespace CaldaTia
 				{
 					return (ResultCode.ERROR_RANGE);
 				}
-				// A new array replaces the old one, so a clone sharing the old array keeps its
+				// A new array replaces the old one, so anything holding the old array keeps its
 				// addresses.
 				this.Address = new uint[] { value, value + 1 };
 
@@ -1047,7 +1049,7 @@ namespace CaldaTia
 		{
 			if (this.GetParentDevice() != null)
 			{
-				if (DeviceType.Value == DeviceTypeSettings.RLM)
+				if (this.GetParentDevice().DeviceType.Value == DeviceTypeSettings.RLM)
 				{
 					return this.GetParentDevice().GetAddress(0);
 				}
