@@ -31,7 +31,7 @@ namespace CaldaTia
             try
             {
 
-                XmlTextReader xmlAttrib = new(SKUFile);
+                using XmlTextReader xmlAttrib = new(SKUFile);
                 // Stops external DTDs and entities in the settings file from being resolved.
                 xmlAttrib.XmlResolver = null;
 

@@ -44,7 +44,7 @@ namespace TELLERAFiles
                 }
                 retval += type.Description + "(*" + type.Extention + ")|*" + type.Extention;
             }
-            retval += "|All files (*.*)|*.*";
+            retval += (retval.Length > 0 ? "|" : "") + "All files (*.*)|*.*";
 
             return retval;
         }
