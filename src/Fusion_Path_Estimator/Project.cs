@@ -38,6 +38,7 @@ namespace Fusion_Path_Estimator {
         /// </summary>
         private string ConfigFileExtention = new FileType(FileTypes.ConfigurationData).Extention.ToUpper(CultureInfo.InvariantCulture);
         private string OldFilePath;
+        private string OldProjectName;
         /// <summary>
         /// Windows separator used when file paths are built by concatenation.
         /// </summary>
@@ -161,7 +162,12 @@ namespace Fusion_Path_Estimator {
                 TheConfig.ProjectName = v1[v1.Length - 1];
             }
 
-
+            // Unsaved changes are offered for saving before anything is cleared. Cancel keeps
+            // the configuration and its name as they were.
+            if (!TheConfig.IsOKToLoseChanges) {
+                BrowseProject_onCancel(Sender);
+                return;
+            }
             TheConfig.DeleteAll();
             TheConfig.New(this, true);
 
@@ -180,8 +186,7 @@ namespace Fusion_Path_Estimator {
             } else {
                 TheConfig.FilePath = NewProjectFilePath;
 
-                // The existing folder is reused only if the user does not cancel the
-                // unsaved-changes prompt.
+                // New above cleared IsDirty, so this goes on without asking again.
                 if (TheConfig.IsOKToLoseChanges) {
                     TheConfig.New(this, true);
 
@@ -256,16 +261,18 @@ namespace Fusion_Path_Estimator {
             if (TheConfig.ConfigFilename == null) {
                 string DefaultFilename = Path.GetFileNameWithoutExtension(TheConfig.ConfigFilename);
                 _ = new TELLERANewFilenameDialog(NewFileName_Text, TELLERANewFilenameDialog.DialogButtons.OKCancel, OnNewFilenameClick, DefaultFilename, "", true);
-                if (NewFilename != null) {
+                if (NewFilename != null && NewFilename != "" && NewFilename != "Cancel") {
                     TheConfig.ConfigFilename = NewFilename + ConfigFileExtention;
                 } else {
                     return (false);
                 }
             }
 
-            // Captured before the project browser can change FilePath. ProjectBrowseProject_onNew
-            // restores the folder from it when the user declines to overwrite.
+            // Captured before the project browser can change them. The browser's onNew and onOK
+            // handlers restore the folder and project name from them when the user declines to
+            // overwrite.
             OldFilePath = Path.Combine(TheConfig.FilePath, TheConfig.ConfigFilename);
+            OldProjectName = TheConfig.ProjectName;
 
             // With no project name the save happens later, in the browser's callbacks. This method
             // still returns true, so true does not mean the file was written.
@@ -377,7 +384,7 @@ namespace Fusion_Path_Estimator {
                     MainWindow.TheMainWindow.SetTitle(TheConfig.ProjectName, TheConfig.ConfigFilename, TheConfig.IsDirty);
                     OnConfigSaved?.Invoke();
                 } else {
-                    // Yes overwrites and notifies. No falls through to restore the folder. Closing
+                    // Yes overwrites and notifies. No falls through to restore the names. Closing
                     // the dialog returns with the browsed values in place.
                     switch (MainWindow.TheMainWindow.GetUserResponse(Configuration_File + " " + TheConfig.ProjectName + ": " + TheConfig.ConfigFilename + ErrorMessage_024, WarningMessage_000, MessageBoxButton.YesNo)) {
                         case MessageBoxResult.Yes:
@@ -390,9 +397,10 @@ namespace Fusion_Path_Estimator {
                         default:
                             return;
                     }
-                    // Only FilePath is restored here. ConfigFilename and ProjectName keep the
-                    // values taken from the browsed path.
+                    // The folder, file and project names go back to those before browsing.
                     TheConfig.FilePath = Path.GetDirectoryName(OldFilePath);
+                    TheConfig.ConfigFilename = Path.GetFileName(OldFilePath);
+                    TheConfig.ProjectName = OldProjectName;
 
                     return;
                 }
@@ -402,7 +410,8 @@ namespace Fusion_Path_Estimator {
         private void ProjectBrowseProject_OnOk(ProjectBrowserNew Sender, string FullPathName) {//If no projet - Save As
             bool SavedOK = false;
             if (FullPathName != "") {
-                // Kept so a No answer to the overwrite prompt restores the previous file name.
+                // Kept so a No answer to the overwrite prompt restores the previous file name; the
+                // folder and project name come back from OldFilePath and OldProjectName.
                 string cf = TheConfig.ConfigFilename;
                 TheConfig.ConfigFilename = Path.GetFileName(FullPathName);
                 string configext = Path.GetExtension(FullPathName);
@@ -421,6 +430,8 @@ namespace Fusion_Path_Estimator {
                             break;
                         case MessageBoxResult.No:
                             TheConfig.ConfigFilename = cf;
+                            TheConfig.FilePath = Path.GetDirectoryName(OldFilePath);
+                            TheConfig.ProjectName = OldProjectName;
                             break;
                     }
                 }
@@ -573,10 +584,13 @@ namespace Fusion_Path_Estimator {
         ///     Tests if the user wants to save then responds perform action or not
         /// </summary>
         public bool IsOKToLoseChanges {
-            // Yes and No both allow the change to go ahead, and only Cancel blocks it. A Yes
-            // answer is not acted on here, so saving is left to the caller.
+            // Yes saves first and goes on only if that saved it. No goes on, Cancel blocks it.
             get {
                 DialogResult UserResponse = CheckIfSaveRequired();
+                if (UserResponse == DialogResult.Yes) {
+                    Save();
+                    return !TheConfig.IsDirty;
+                }
                 return UserResponse != DialogResult.Cancel;
             }
         }
