@@ -75,7 +75,7 @@ namespace Fusion_Path_Estimator
             {
                 // Appends to ErrorLog.txt in the application base folder and creates the file if
                 // it is absent.
-                System.IO.StreamWriter sw = System.IO.File.AppendText(AppDomain.CurrentDomain.BaseDirectory + "ErrorLog.txt");
+                using System.IO.StreamWriter sw = System.IO.File.AppendText(AppDomain.CurrentDomain.BaseDirectory + "ErrorLog.txt");
                 sw.WriteLine(DateTime.Now.ToString());
                 sw.WriteLine(e.ToString());
                 if (Message != "")
@@ -99,7 +99,7 @@ namespace Fusion_Path_Estimator
             // opened by another process. 
             try
             {
-                System.IO.StreamWriter sw = System.IO.File.AppendText(AppDomain.CurrentDomain.BaseDirectory + "ErrorLog.txt");
+                using System.IO.StreamWriter sw = System.IO.File.AppendText(AppDomain.CurrentDomain.BaseDirectory + "ErrorLog.txt");
                 sw.WriteLine(DateTime.Now.ToString());
                 sw.WriteLine(exception);
                 sw.WriteLine();

@@ -798,7 +798,7 @@ namespace Fusion_Path_Estimator
                 {
                     //File exists, read it
 
-                    XmlTextReader r = new XmlTextReader(filename);
+                    using XmlTextReader r = new XmlTextReader(filename);
                     // DTD processing is prohibited. A session file containing a DTD makes Read
                     // throw, which lands in the outer catch and maximises the window.
                     r.DtdProcessing = DtdProcessing.Prohibit;
@@ -1021,7 +1021,7 @@ namespace Fusion_Path_Estimator
             _workarea_width = NotificationArea.ActualWidth;
             _workarea_height = NotificationArea.ActualHeight;
 
-            if (FiletoOpen != null)
+            if (!string.IsNullOrEmpty(FiletoOpen))
             {
                 if (File.Exists(FiletoOpen))
                 {
@@ -1142,7 +1142,7 @@ namespace Fusion_Path_Estimator
             }
 
             // Unless ShowOnTop is set, only one notification is shown at a time. A later one is
-            // stored in TheDialog and not added to the area.
+            // stored in TheDialog and shown once the area is empty again.
             if (!show_on_top && NotificationWorkArea.Children.Count>0)
             {
                TheDialog = DialogBox;
@@ -1158,6 +1158,7 @@ namespace Fusion_Path_Estimator
 
             sb = this.FindResource("NotificationStoryBoard") as Storyboard;             
             sb.Begin();
+            sb.Completed -= new EventHandler(OnStoryboardCompleted);
             sb.Completed += new EventHandler(OnStoryboardCompleted);
 
             // The dialog area is three quarters of the notification area, e.g. 1200 x 800 gives
@@ -1617,6 +1618,8 @@ namespace Fusion_Path_Estimator
             }
 
             sb = this.FindResource("CloseNotificationStoryBoard") as Storyboard;
+            // The storyboard is a shared resource, so the handler is attached only once.
+            sb.Completed -= new EventHandler(CloseNotification_Completed);
             sb.Completed += new EventHandler(CloseNotification_Completed);
             sb.Begin();
         }
@@ -1634,6 +1637,14 @@ namespace Fusion_Path_Estimator
                 NotificationArea.Background = null;
 
             sb = null;
+
+            // A notification held back while this one was shown is shown now.
+            if (TheDialog != null && NotificationWorkArea.Children.Count == 0)
+            {
+                UIElement Waiting = TheDialog;
+                TheDialog = null;
+                DisplayDialogBox(Waiting, null, false);
+            }
 
             // The callback always receives an empty string.
             if (HasClosedCallback != null)
