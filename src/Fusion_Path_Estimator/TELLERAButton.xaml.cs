@@ -298,6 +298,7 @@ namespace Fusion_Path_Estimator
         {
             DefaultBGImage = new BitmapImage(new Uri(iconpath));
             ConvertImagetoBytes(DefaultBGImage, out BaseImageDetails);
+            DefaultBaseImageDetails = BaseImageDetails;
             RenderImage(BaseImageDetails, out WriteableBitmap wb, _HighlightImageColour.R, _HighlightImageColour.G, _HighlightImageColour.B);
             HighlightImage.Source = wb;
         }
@@ -445,12 +446,12 @@ namespace Fusion_Path_Estimator
             {
                 if (value == null)
                 {
-                    BackgroundImage.Source = DefaultBGImage;
                     if (DefaultBGImage == null)
                     {
                         DefaultBGImage = new BitmapImage(new Uri("pack://application:,,,/Graphics\\Buttons\\button1.png"));
                         ConvertImagetoBytes(DefaultBGImage, out DefaultBaseImageDetails);
                     }
+                    BackgroundImage.Source = DefaultBGImage;
                     // The shared base is replaced here as well, affecting all buttons.
                     BaseImageDetails = DefaultBaseImageDetails;
                     RenderImage(BaseImageDetails, out WriteableBitmap wb, _HighlightImageColour.R, _HighlightImageColour.G, _HighlightImageColour.B);
@@ -491,14 +492,14 @@ namespace Fusion_Path_Estimator
         {
             try
             {
-                BitmapImage BackgroundImage = new BitmapImage(new Uri("Graphics\\Buttons\\button1.png"));
-                BitmapImage ShineImage = new BitmapImage(new Uri("Graphics\\Buttons\\button1_overlay1.png"));
+                BitmapImage BackgroundImage = new BitmapImage(new Uri("pack://application:,,,/Graphics\\Buttons\\button1.png"));
+                BitmapImage ShineImage = new BitmapImage(new Uri("pack://application:,,,/Graphics\\Buttons\\button1_overlay1.png"));
 
                 return CreateImage(TheColour, BackgroundImage, ShineImage, null, new Color(), No_Opacity);
             }
             catch
             {
-                return new BitmapImage(new Uri("Graphics\\Start Buttons\\startbutton1.png"));
+                return new BitmapImage(new Uri("pack://application:,,,/Graphics\\Start Buttons\\startbutton1.png"));
             }
         }
 
@@ -598,7 +599,7 @@ namespace Fusion_Path_Estimator
             // Check if the touch point is within the control's bounds
             if (controlBounds.Contains(touchPoint.Position))
             {
-                OnMouseLeftButtonUp(null);
+                UserControl_MouseLeftButtonUp(this, new MouseButtonEventArgs(Mouse.PrimaryDevice, e.Timestamp, MouseButton.Left));
             }
 
             // Capture is released whether or not the lift was inside the bounds.

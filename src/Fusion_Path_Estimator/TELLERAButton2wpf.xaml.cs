@@ -344,7 +344,6 @@ namespace Fusion_Path_Estimator
             {
                 if (value == null)
                 {
-                    BackgroundImage.Source = DefaultBGImage;
                     if (DefaultBGImage == null)
                     {
                         // The default image and its bytes are loaded once and cached in statics
@@ -352,6 +351,7 @@ namespace Fusion_Path_Estimator
                         DefaultBGImage = new BitmapImage(new Uri(@"pack://application:,,,/Graphics\Start Buttons\startbutton1.png"));
                         ConvertImagetoBytes(DefaultBGImage, out DefaultBaseImageDetails);
                     }
+                    BackgroundImage.Source = DefaultBGImage;
                     BaseImageDetails = DefaultBaseImageDetails;
                     WriteableBitmap Temp;
                     // Re-renders the highlight in the current highlight colour, because the base
@@ -367,6 +367,7 @@ namespace Fusion_Path_Estimator
                     ConvertImagetoBytes(value, out BaseImageDetails);
                     WriteableBitmap Temp;
                     RenderImage(BaseImageDetails, out Temp, 0, 0, 255);
+                    HighlightImage.Source = Temp;
                 }
 
             }
@@ -415,13 +416,13 @@ namespace Fusion_Path_Estimator
         {
             try
             {
-                BitmapImage _BackgroundImage = new BitmapImage(new Uri("Graphics\\Start Buttons\\startbutton.png"));
-                BitmapImage _ShineImage = new BitmapImage(new Uri("Graphics\\Start Buttons\\startbutton_overlay1.png"));
+                BitmapImage _BackgroundImage = new BitmapImage(new Uri("pack://application:,,,/Graphics\\Start Buttons\\startbutton.png"));
+                BitmapImage _ShineImage = new BitmapImage(new Uri("pack://application:,,,/Graphics\\Start Buttons\\startbutton_overlay1.png"));
                 return CreateImage(TheColour, _BackgroundImage, _ShineImage, null, new Color(), 255);
             }
             catch
             {
-                return new BitmapImage(new Uri("Graphics\\Start Buttons\\startbutton1.png"));
+                return new BitmapImage(new Uri("pack://application:,,,/Graphics\\Start Buttons\\startbutton1.png"));
             }
         }
 
