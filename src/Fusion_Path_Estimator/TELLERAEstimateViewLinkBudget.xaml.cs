@@ -42,7 +42,7 @@ namespace Fusion_Path_Estimator
         var store = System.Globalization.CultureInfo.CreateSpecificCulture("en-GB");
         try
         {
-          var reader = new System.Xml.XmlTextReader(xmlloc);
+          using var reader = new System.Xml.XmlTextReader(xmlloc);
           // With no resolver, DTDs and external entities named in the file are not fetched.
           reader.XmlResolver = null;
           while (reader.Read())
@@ -394,6 +394,9 @@ namespace Fusion_Path_Estimator
       // SetConfiguration has run, because _TheConfiguration is used without a check.
       TELLERAEstViewDeviceNew.OnPathLossChange -= SetXLoss;
       _TheConfiguration.onDeleteSelectedDevicesRequested -= DeleteSelectedDevices;
+      _TheConfiguration.onDeviceUpdateRequired -= DeviceEditorUpdatedCallback;
+      _TheConfiguration.onChangeEvent -= TheProject_onChangeEvent;
+      ToolTipTimer.Elapsed -= ToolTipTimer_Elapsed;
 
       // The loop runs over a copy because it removes from _EstimateViewDevices inside the body.
       foreach (var evd in _EstimateViewDevices.ToList().Select(pvd => pvd))
@@ -416,9 +419,9 @@ namespace Fusion_Path_Estimator
       {
         var type = element.GetType().ToString();
 
-        if (type == "TELLERA_Config_Tool.TELLERAEstimateViewDevice" ||
-            type == "TELLERA_Config_Tool.EstConnector"|| type == "TELLERA_Config_Tool.UIComponents.WPF.TELLERA_UI_DBView" ||
-            type == "TELLERA_Config_Tool.UIComponents.WPF.TELLERA_UI_PathView")
+        if (type == "Fusion_Path_Estimator.TELLERAEstViewDeviceNew" ||
+            type == "Fusion_Path_Estimator.EstConnector"|| type == "Fusion_Path_Estimator.UIComponents.WPF.TELLERA_UI_DBView" ||
+            type == "Fusion_Path_Estimator.UIComponents.WPF.TELLERA_UI_PathView")
         {
           tempList.Add(element as UIElement);
         }
@@ -430,17 +433,17 @@ namespace Fusion_Path_Estimator
 
         switch (type)
         {
-          case "TELLERA_Config_Tool.TELLERAEstimateViewDevice":
+          case "Fusion_Path_Estimator.TELLERAEstViewDeviceNew":
             {
               var TempdeviceDrawing = (TELLERAEstViewDeviceNew)element;
               TempdeviceDrawing.Dispose();
               break;
             }
 
-          case "TELLERA_Config_Tool.EstConnector":
+          case "Fusion_Path_Estimator.EstConnector":
             break;
 
-          case "TELLERA_Config_Tool.UIComponents.WPF.TELLERA_UI_DBView":
+          case "Fusion_Path_Estimator.UIComponents.WPF.TELLERA_UI_DBView":
             break;
         }
       }
@@ -625,9 +628,9 @@ namespace Fusion_Path_Estimator
         {
           var type = element.GetType().ToString();
 
-          if (type == "TELLERA_Config_Tool.TELLERAEstimateViewDevice" ||
-            type == "TELLERA_Config_Tool.EstConnector" ||
-            type == "TELLERA_Config_Tool.UIComponents.WPF.TELLERA_UI_PathView" || type == "TELLERA_Config_Tool.UIComponents.WPF.TELLERA_UI_PathView2"
+          if (type == "Fusion_Path_Estimator.TELLERAEstViewDeviceNew" ||
+            type == "Fusion_Path_Estimator.EstConnector" ||
+            type == "Fusion_Path_Estimator.UIComponents.WPF.TELLERA_UI_PathView" || type == "Fusion_Path_Estimator.UIComponents.WPF.TELLERA_UI_PathView2"
         )
           {
             children.Add(element as UIElement);
@@ -640,15 +643,15 @@ namespace Fusion_Path_Estimator
 
           switch (type)
           {
-            case "TELLERA_Config_Tool.TELLERAEstimateViewDevice":
+            case "Fusion_Path_Estimator.TELLERAEstViewDeviceNew":
               var TempdeviceDrawing = (TELLERAEstViewDeviceNew)element;
               TempdeviceDrawing.Dispose();
               break;
 
-            case "TELLERA_Config_Tool.EstConnector":
+            case "Fusion_Path_Estimator.EstConnector":
               break;
 
-            case "TELLERA_Config_Tool.UIComponents.WPF.TELLERA_UI_PathView":
+            case "Fusion_Path_Estimator.UIComponents.WPF.TELLERA_UI_PathView":
               break;
           }
         }
