@@ -122,7 +122,7 @@ namespace Fusion_Path_Estimator
 
 			// Required to initialize variables
 			InitializeComponent();
-			PathLossSettings = new SignalPathLossSettingsMeters();
+			PathLossSettings = _pathlosssettings;
 
 			double res;
 			if (double.TryParse(Fusion_Path_Estimator.Properties.Resources.PathLossLinkBudget, out res))
@@ -134,7 +134,6 @@ namespace Fusion_Path_Estimator
 			TheCanvas = TheOwnerCanvas;
 			Device = TheDevice;
 			_theOwner = TheOwner;
-			PathLossSettings = _pathlosssettings;
 			this.DataContext = Device;
 
 			this.LayoutUpdated += Node_LayoutUpdated;
@@ -613,9 +612,10 @@ namespace Fusion_Path_Estimator
 
 		private void OpenDetailsTimer_Elapsed(object sender, ElapsedEventArgs e)
 		{
-			OpenDetailsTimer.Stop();
-			OpenDetailsTimer.Elapsed -= OpenDetailsTimer_Elapsed;
-			OpenDetailsTimer.Dispose();
+			Timer timer = (Timer)sender;
+			timer.Stop();
+			timer.Elapsed -= OpenDetailsTimer_Elapsed;
+			timer.Dispose();
 			// Called with null arguments, which Ellipses_OnClick accepts because it checks e
 			// before use.
 			this.Dispatcher.BeginInvoke(new Action(() => Ellipses_OnClick(null, null)));

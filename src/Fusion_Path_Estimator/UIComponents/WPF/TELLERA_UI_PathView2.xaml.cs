@@ -468,9 +468,10 @@ public partial class TELLERA_UI_PathView2 : UserControl
     /// </summary>
     private void OpenDetailsTimer_Elapsed(object? sender, ElapsedEventArgs e)
     {
-        OpenDetailsTimer.Stop();
-        OpenDetailsTimer.Elapsed -= OpenDetailsTimer_Elapsed;
-        OpenDetailsTimer.Dispose();
+        var timer = (Timer)sender!;
+        timer.Stop();
+        timer.Elapsed -= OpenDetailsTimer_Elapsed;
+        timer.Dispose();
 
         Dispatcher.BeginInvoke(() => { Ellipses_OnClick(null, null); });
     }
@@ -645,11 +646,11 @@ public partial class TELLERA_UI_PathView2 : UserControl
             SignalStatus = CaldaTia.SignalSetting.Offline;
         }
 
-        EstPath.Text = thePath.ToString();
+        EstPath.Text = TheDevice.EstCoords.PathLength.ToString();
         Pathlabel.Text = "Path =            " + DistanceUnit.Description;
         // Setting PathLength runs OnPathLengthChanged only when the value differs, and that queues
         // another recalculation. An unchanged value ends the cycle.
-        PathLength = thePath;
+        PathLength = TheDevice.EstCoords.PathLength;
     }
 
     private void EstPath_PreviewKeyDown(object sender, KeyEventArgs e)
