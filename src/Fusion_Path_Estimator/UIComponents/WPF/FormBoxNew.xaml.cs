@@ -377,8 +377,17 @@ namespace Fusion_Path_Estimator.UIComponents.WPF
 				else
 				{
 					DirectoryInfo drive = new DirectoryInfo(driveFolder);
-					dirs = drive.GetDirectories();
-					files = drive.GetFiles();
+					try
+					{
+						dirs = drive.GetDirectories();
+						files = drive.GetFiles();
+					}
+					catch (UnauthorizedAccessException)
+					{
+						// A folder the user may not read leaves the folder pane empty.
+						SetCombinedName();
+						return;
+					}
 					foreach (DirectoryInfo dir in dirs)
 					{
 						if ((dir.Attributes & FileAttributes.System) == FileAttributes.System || (dir.Attributes & FileAttributes.Hidden) == FileAttributes.Hidden)
@@ -844,10 +853,10 @@ namespace Fusion_Path_Estimator.UIComponents.WPF
 
 		/// <summary>
 		/// Turns the breadcrumb from SetCombinedName back into a file system path. Segments are
-		/// split on '&gt;' and trimmed. "Libraries", "Documents" and "Computer" are skipped. "My
-		/// Documents" and "Public Documents" restart the path at that special folder. A segment
-		/// holding a drive root in parentheses restarts it at that root. Example: "Computer &gt;
-		/// Local Disk (C:\) &gt; Data &gt; " gives "C:\Data\". The header strings built in
+		/// split on '&gt;' and trimmed. Until the path has started, "Libraries", "Documents" and
+		/// "Computer" are skipped, and "My Documents" and "Public Documents" start it at that special
+		/// folder. A segment holding a drive root in parentheses restarts it at that root. Example:
+		/// "Computer &gt; Local Disk (C:\) &gt; Data &gt; " gives "C:\Data\". The header strings built in
 		/// ProjectBrowserNew_IsVisibleChanged must stay equal to these case labels.
 		/// </summary>
 		private static string ConvertPathtoFullPath(string plainpath)
@@ -863,7 +872,8 @@ namespace Fusion_Path_Estimator.UIComponents.WPF
 			for (int i = 0; i < pathSegments.Length; i++)
 			{
 				var pathpart = pathSegments[i].Trim();
-				switch (pathpart)
+				// The header names count only before the path has started; later they are folders.
+				switch (returnPath == "" ? pathpart : "")
 				{
 					case "Libraries":
 					case "Documents":
@@ -1095,8 +1105,19 @@ namespace Fusion_Path_Estimator.UIComponents.WPF
 					var ext = new TELLERAFiles.FileType(TELLERAFiles.FileTypes.ConfigurationData).Extention.ToUpper();
 					UiServices.SetBusyState();
 					DirectoryInfo folderinfo = new DirectoryInfo(folder.TheFolder);
-					DirectoryInfo[] dirs = folderinfo.GetDirectories();
-					FileInfo[] files = folderinfo.GetFiles();
+					DirectoryInfo[] dirs;
+					FileInfo[] files;
+					try
+					{
+						dirs = folderinfo.GetDirectories();
+						files = folderinfo.GetFiles();
+					}
+					catch (UnauthorizedAccessException)
+					{
+						// A folder the user may not read stays empty.
+						e.Handled = true;
+						return;
+					}
 					if (dirs.Length != 0)
 					{
 						foreach (DirectoryInfo dir in dirs)
@@ -1281,9 +1302,9 @@ namespace Fusion_Path_Estimator.UIComponents.WPF
 						}
 
 						// Selecting a folder in Create mode copies its name into NewProjectName,
-						// so the path may already contain it. The test is a plain substring match.
-						// Example: "C:\...\Projects\" and "Job1" give "C:\...\Projects\Job1".
-						if (FullyQualifiedPath.Contains(NewProjectName.Text))
+						// so the path may already end in it. Example: "C:\...\Projects\" and "Job1"
+						// give "C:\...\Projects\Job1".
+						if (FullyQualifiedPath.EndsWith("\\" + NewProjectName.Text + "\\"))
 						{
 							onNew(this, FullyQualifiedPath);
 						}
@@ -1497,6 +1518,7 @@ namespace Fusion_Path_Estimator.UIComponents.WPF
 		{
 			if (SearchBox.Visibility == Visibility.Collapsed)
 			{
+				SearchBox.IsVisibleChanged -= SearchBox_IsVisibleChanged;
 				SearchBox.IsVisibleChanged += SearchBox_IsVisibleChanged;
 				SearchBox.Visibility = Visibility.Visible;
 			}
@@ -1600,10 +1622,7 @@ namespace Fusion_Path_Estimator.UIComponents.WPF
 
 		private void NewProjectName_TextChanged(object sender, TextChangedEventArgs e)
 		{
-			if (NewProjectName.Text.Length != 0 && NewProjectName.Text.IndexOfAny(Path.GetInvalidFileNameChars()) < 0)
-			{
-				OkButton.IsEnabled = true;
-			}
+			OkButton.IsEnabled = NewProjectName.Text.Length != 0 && NewProjectName.Text.IndexOfAny(Path.GetInvalidFileNameChars()) < 0;
 		}
 
 		private void SearchTextBox_KeyDown(object sender, KeyEventArgs e)
@@ -1640,8 +1659,8 @@ namespace Fusion_Path_Estimator.UIComponents.WPF
 		}
 
 		/// <summary>
-		/// The search text is used as a case-insensitive regular expression, so characters like '.'
-		/// or '*' keep their pattern meaning. An empty search matches every node with non-empty
+		/// The search text is matched case-insensitively as plain text, so characters like '.', '*'
+		/// or '(' match themselves. An empty search matches every node with non-empty
 		/// text. The first hit is highlighted and scrolled into view but not selected.
 		/// current_search_node then points at the second hit, or stays at the last index. Example:
 		/// 3 hits leave it at 1, and a single hit leaves it at 0.
@@ -1682,14 +1701,14 @@ namespace Fusion_Path_Estimator.UIComponents.WPF
 		}
 
 		/// <summary>
-		/// strB is inserted into the pattern without escaping; wholeword wraps it in \b anchors. An
-		/// empty strA never matches.
+		/// strB is escaped, so it matches as plain text; wholeword wraps it in \b anchors. An empty
+		/// strA never matches.
 		/// </summary>
 		private static bool IsContainedInRegx(string strA, string strB, bool ignoreCase, bool wholeword)
 		{
 			string tmp = "";
 			RegexOptions options = ignoreCase ? RegexOptions.IgnoreCase : RegexOptions.None;
-			tmp = wholeword ? "\\b" + strB + "\\b" : strB;
+			tmp = wholeword ? "\\b" + Regex.Escape(strB) + "\\b" : Regex.Escape(strB);
 			if (strA != "" && Regex.IsMatch(strA, tmp, options))
 				return true;
 
@@ -2045,7 +2064,8 @@ namespace Fusion_Path_Estimator.UIComponents.WPF
 					if (dlgResult.Value)
 					{
 						RequestClose();
-						onOK?.Invoke(this, FullyQualifiedPath);
+						_ProjectName = dialog.FileName;
+						onOK?.Invoke(this, _ProjectName);
 					}
 					else
 					{
@@ -2070,7 +2090,7 @@ namespace Fusion_Path_Estimator.UIComponents.WPF
 					{
 						RequestClose();
 						_ProjectName = dialog1.FileName;
-						onOK?.Invoke(this, FullyQualifiedPath);
+						onOK?.Invoke(this, _ProjectName);
 					}
 					else
 					{

@@ -106,8 +106,8 @@ public partial class TELLERAMessageBox : UserControl
           else
           {
             Button1.Content = Fusion_Path_Estimator.Properties.Resources.MessageBox_Ok;
+            Button1Result = DialogResult.OK;
           }
-          Button1Result = DialogResult.OK;
           Button1.IsDefault = true;
           break;
         }
@@ -274,7 +274,7 @@ public partial class TELLERAMessageBox : UserControl
     VB1.Height *= NotificationAreaAspectRatio;
     VB1.Width *= NotificationAreaAspectRatio;
 
-    MainWindow.TheMainWindow.RequestOpenNotification(this, OnOpen, ShowOnTop);
+    MainWindow.TheMainWindow?.RequestOpenNotification(this, OnOpen, ShowOnTop);
 
   }
 

@@ -8,7 +8,7 @@ using System.Windows.Input;
 public partial class TELLERA_UI_HeaderBar : UserControl
     {
     public static readonly DependencyProperty TheTitleProperty = DependencyProperty.Register("TheTitle", typeof(string),
-        typeof(TELLERA_UI_HeaderBar), new PropertyMetadata(""));
+        typeof(TELLERA_UI_HeaderBar), new PropertyMetadata("", (d, e) => ((TELLERA_UI_HeaderBar)d).HeaderBar.Content = "  " + e.NewValue));
 
     /// <summary>
     /// Hides the inherited FontSize so that setting it also sizes the header label. Only code typed
