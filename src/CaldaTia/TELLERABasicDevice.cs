@@ -27,7 +27,7 @@ namespace CaldaTia
 	 * 
 	 * TELLERABasicDevice is a base class representing a device object.
 	 * The actual device will probably derive from TELLERABasicDevice. A device is identified by
-	 * two pieces of information, the loop number and the address. RLM's (Routing Loop Modules) are parents of loop devices.
+	 * two pieces of information, the loop number and the address. RLM's (Radio Loop Modules) are parents of loop devices.
 	 * A sounder detector base uses two addresses, its own address and the next number.
 	 *
 	 * Value Category Relationships
@@ -129,10 +129,10 @@ namespace CaldaTia
 		private TELLERABasicDevice _ParentDevice;
 
         /// <summary>
-        /// Access the md_TELLERABasicDevice's Parent device.\n\n
+        /// Access the TELLERABasicDevice's Parent device.\n\n
         /// </summary>
         /// <returns>
-        /// The function returns a pointer to md_TELLERABasicDevice device which can be NULL if no parent device are assigned.
+        /// The function returns a pointer to TELLERABasicDevice device which can be NULL if no parent device are assigned.
         /// </returns>
 		public TELLERABasicDevice? ParentDevice
 		{
