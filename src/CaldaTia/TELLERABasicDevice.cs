@@ -510,10 +510,10 @@ namespace CaldaTia
 								if (delimitedString != "")
 								{
 									char[] delimiters = new char[] { ' ', ',' };
-									string[] arraydeLimited = delimitedString.Split(delimiters);
-									if (arraydeLimited.Length >= 5)//format for sounders
+									string[] locationParts = delimitedString.Split(delimiters);
+									if (locationParts.Length >= 5)//format for sounders
 									{
-										delimitedString = arraydeLimited[0] + " " + _Loop.ToString() + ", " + arraydeLimited[3] + " " + DeviceAddress;
+										delimitedString = locationParts[0] + " " + _Loop.ToString() + ", " + locationParts[3] + " " + DeviceAddress;
 										Location = RegxReplace(Location, @"(\w+) [1-8]+, (\w+) [0-9]+ [/] [0-9]+", delimitedString, true);
 									}
 								}
@@ -526,10 +526,10 @@ namespace CaldaTia
 									if (delimitedString != "")
 									{
 										char[] delimiters = new char[] { ' ', ',' };
-										string[] arraydeLimited = delimitedString.Split(delimiters);
-										if (arraydeLimited.Length == 5)//format for no sounders
+										string[] locationParts = delimitedString.Split(delimiters);
+										if (locationParts.Length == 5)//format for no sounders
 										{
-											delimitedString = arraydeLimited[0] + " " + _Loop.ToString() + ", " + arraydeLimited[3] + " " + DeviceAddress;
+											delimitedString = locationParts[0] + " " + _Loop.ToString() + ", " + locationParts[3] + " " + DeviceAddress;
 											Location = RegxReplace(Location, @"(\w+) [1-8]+, (\w+) [0-9]+", delimitedString, true);
 										}
 									}
@@ -600,10 +600,10 @@ namespace CaldaTia
 				if (delimitedString != "")
 				{
 					char[] delimiters = new char[] { ' ', ',' };
-					string[] arraydeLimited = delimitedString.Split(delimiters);
-					if (arraydeLimited.Length == 5)//format for no sounders
+					string[] locationParts = delimitedString.Split(delimiters);
+					if (locationParts.Length == 5)//format for no sounders
 					{
-						delimitedString = arraydeLimited[0] + " " + _Loop.ToString() + ", " + arraydeLimited[3] + " " + DeviceAddress;
+						delimitedString = locationParts[0] + " " + _Loop.ToString() + ", " + locationParts[3] + " " + DeviceAddress;
 						Location = RegxReplace(Location, @"(\w+) [1-8]+, (\w+) [0-9]+", delimitedString, true);
 					}
 				}
