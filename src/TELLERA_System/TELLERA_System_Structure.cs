@@ -35,13 +35,13 @@ namespace TELLERA_System
             {
                 _ZoneList = new List<Zone>();
                 SystemZoneCount = SystemZoneLimit;
-                System.Reflection.ConstructorInfo privateONEConstructor = typeof(Zone).GetConstructor(
+                System.Reflection.ConstructorInfo zoneConstructor = typeof(Zone).GetConstructor(
                     System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic,
                                                                 null, new Type[] { typeof(uint) }, null);
 
                 for (uint i = 0; i <= ZoneCount; i++)
                 {
-                    Zone Temp = (Zone)privateONEConstructor.Invoke(new object[] { i });
+                    Zone Temp = (Zone)zoneConstructor.Invoke(new object[] { i });
                     _ZoneList.Add(Temp);
                 }
             }
