@@ -82,9 +82,7 @@ namespace TELLERA_System
             /// </summary>
             public static Collection<Zone> ListOnlyEditable()
             {
-                int LimitValue = 0;
-
-                LimitValue = SystemZoneCount;
+                int LimitValue = SystemZoneCount;
 
                 return (new Collection<Zone>(_ZoneList.Where(Zone => Zone.ID <= LimitValue && Zone.ID != 0).ToList()));
             }
