@@ -126,7 +126,7 @@ namespace Fusion_Path_Estimator
 
         private static string DefaultFilename
         {
-            get { return Resources.PageLabel_NewProject + new FileType(FileTypes.ConfigurationData).Extention; }
+            get { return Resources.PageLabel_NewProject + new FileType(FileTypes.ConfigurationData).Extension; }
         }
 
         #endregion
@@ -288,8 +288,8 @@ namespace Fusion_Path_Estimator
             Microsoft.Win32.SaveFileDialog Dialog = new Microsoft.Win32.SaveFileDialog
             {
                 Filter = new TELLERAFile(ExportType).CreateDialogFilter(new FileType[] { ExportType }),
-                DefaultExt = ExportType.Extention,
-                FileName = Path.GetFileNameWithoutExtension(ConfigFilename) + ExportType.Extention,
+                DefaultExt = ExportType.Extension,
+                FileName = Path.GetFileNameWithoutExtension(ConfigFilename) + ExportType.Extension,
                 InitialDirectory = FilePath
             };
 

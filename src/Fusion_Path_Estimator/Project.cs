@@ -36,7 +36,7 @@ namespace Fusion_Path_Estimator {
         /// Stored in upper case with the invariant culture, and appended to every name the user
         /// types.
         /// </summary>
-        private string ConfigFileExtention = new FileType(FileTypes.ConfigurationData).Extention.ToUpper(CultureInfo.InvariantCulture);
+        private string ConfigFileExtention = new FileType(FileTypes.ConfigurationData).Extension.ToUpper(CultureInfo.InvariantCulture);
         private string OldFilePath;
         private string OldProjectName;
         /// <summary>

@@ -13,8 +13,8 @@ namespace TELLERAFiles
         protected FileTypes _Value;
 
         //This database sorts out the file types that can be used.
-        static Dictionary<FileTypes, string> ExtentionDescription;
-        static Dictionary<FileTypes, string> ExtentionText;
+        static Dictionary<FileTypes, string> ExtensionDescription;
+        static Dictionary<FileTypes, string> ExtensionText;
 
         /// <summary>
         /// Both tables are static, so every FileType shares them and they are filled only on the
@@ -22,17 +22,17 @@ namespace TELLERAFiles
         /// </summary>
         private void Setup()
         {
-            if (ExtentionText == null)
+            if (ExtensionText == null)
             {
-                ExtentionText = new Dictionary<FileTypes, string>
+                ExtensionText = new Dictionary<FileTypes, string>
                 {
                     { FileTypes.ProjectData, ".FPP" },
                     { FileTypes.ConfigurationData, ".FPE" },
                 };
             }
-            if (ExtentionDescription == null)
+            if (ExtensionDescription == null)
             {
-                ExtentionDescription = new Dictionary<FileTypes, string>
+                ExtensionDescription = new Dictionary<FileTypes, string>
                 {
                     //Because we are using a string resource we cannot make this static at the moment
                     { FileTypes.ProjectData, Fusion_Path_Estimator.Properties.Resources.FileType_ProjectData },
@@ -61,19 +61,19 @@ namespace TELLERAFiles
             get
             {
                 string retVal;
-                ExtentionDescription.TryGetValue(_Value, out retVal);
+                ExtensionDescription.TryGetValue(_Value, out retVal);
                 return retVal;
             }
         }
         /// <summary>
         /// Null when the type has no entry in the table.
         /// </summary>
-        public string Extention
+        public string Extension
         {
             get
             {
                 string retVal;
-                ExtentionText.TryGetValue(_Value, out retVal);
+                ExtensionText.TryGetValue(_Value, out retVal);
                 return retVal;
             }
         }

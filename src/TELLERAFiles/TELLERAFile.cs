@@ -42,7 +42,7 @@ namespace TELLERAFiles
                 {
                     retval += "|";
                 }
-                retval += type.Description + "(*" + type.Extention + ")|*" + type.Extention;
+                retval += type.Description + "(*" + type.Extension + ")|*" + type.Extension;
             }
             retval += (retval.Length > 0 ? "|" : "") + "All files (*.*)|*.*";
 

@@ -276,7 +276,7 @@ namespace Fusion_Path_Estimator.UIComponents.WPF
 				}
 
 				SetCombinedName();
-				var ext = new TELLERAFiles.FileType(TELLERAFiles.FileTypes.ConfigurationData).Extention.ToUpper();
+				var ext = new TELLERAFiles.FileType(TELLERAFiles.FileTypes.ConfigurationData).Extension.ToUpper();
 				UiServices.SetBusyState();
 				// ReSharper disable once LocalizableElement
 				if (driveFolder.Contains(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments) + "\\Fusion Path Projects"))
@@ -938,7 +938,7 @@ namespace Fusion_Path_Estimator.UIComponents.WPF
 			{
 				FileTreeViewItem filenode = (FileTreeViewItem)sender;
 
-				var extension = new TELLERAFiles.FileType(TELLERAFiles.FileTypes.ConfigurationData).Extention.ToUpper();
+				var extension = new TELLERAFiles.FileType(TELLERAFiles.FileTypes.ConfigurationData).Extension.ToUpper();
 				OkButton.IsEnabled = filenode.TheFile.Extension.ToUpper() == extension;
 				e.Handled = true;
 			}
@@ -1102,7 +1102,7 @@ namespace Fusion_Path_Estimator.UIComponents.WPF
 				FolderTreeViewItem folder = (FolderTreeViewItem)sender;
 				if (!folder.HasItems)
 				{
-					var ext = new TELLERAFiles.FileType(TELLERAFiles.FileTypes.ConfigurationData).Extention.ToUpper();
+					var ext = new TELLERAFiles.FileType(TELLERAFiles.FileTypes.ConfigurationData).Extension.ToUpper();
 					UiServices.SetBusyState();
 					DirectoryInfo folderinfo = new DirectoryInfo(folder.TheFolder);
 					DirectoryInfo[] dirs;
@@ -1232,7 +1232,7 @@ namespace Fusion_Path_Estimator.UIComponents.WPF
 		private void OKButton_Click(object sender, RoutedEventArgs e)
 		{
 
-			var extension = new TELLERAFiles.FileType(TELLERAFiles.FileTypes.ConfigurationData).Extention.ToUpper(CultureInfo.InvariantCulture);
+			var extension = new TELLERAFiles.FileType(TELLERAFiles.FileTypes.ConfigurationData).Extension.ToUpper(CultureInfo.InvariantCulture);
 			UiServices.SetBusyState();
 			if (NewFolderBox.Visibility == Visibility.Visible)
 			{
@@ -2048,7 +2048,7 @@ namespace Fusion_Path_Estimator.UIComponents.WPF
 		/// </summary>
 		private void BrowseButton_Click(object sender, RoutedEventArgs e)
 		{
-			var extension = new TELLERAFiles.FileType(TELLERAFiles.FileTypes.ConfigurationData).Extention.ToUpper(CultureInfo.InvariantCulture);
+			var extension = new TELLERAFiles.FileType(TELLERAFiles.FileTypes.ConfigurationData).Extension.ToUpper(CultureInfo.InvariantCulture);
 			switch (Mode)
 			{
 				case BrowserMode.Open:
