@@ -147,7 +147,7 @@ namespace CaldaTia
         {
             if (_Choices != null)
             {
-                return (_Choices.Where<ValueClass>(ccc => ccc.Value == int.Parse(Enum.Format(typeof(EnumDef), Val, "D"))).ToArray())[0];
+                return (_Choices.Where<ValueClass>(choice => choice.Value == int.Parse(Enum.Format(typeof(EnumDef), Val, "D"))).ToArray())[0];
             }
             return null;
         }
@@ -158,7 +158,7 @@ namespace CaldaTia
         /// </summary>
         public static ValueClass GetChoice(string description)
         {
-            return (_Choices.Where<ValueClass>(ccc => ccc.Description == description).ToArray())[0];
+            return (_Choices.Where<ValueClass>(choice => choice.Description == description).ToArray())[0];
         }
 
         /// <summary>
