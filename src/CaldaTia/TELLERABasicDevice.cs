@@ -797,7 +797,7 @@ namespace CaldaTia
 
 
 
-		public uint GetByLoopAddress()
+		public uint GetLoopAddressKey()
 		{
 			// Unique key per loop and address because addresses stay below 150. Loop 2, address 5
 			// gives 305.

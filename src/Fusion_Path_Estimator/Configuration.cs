@@ -500,7 +500,7 @@ namespace Fusion_Path_Estimator
 
         public void SortAllDevices()
         {
-            _Devices.Sort((First, Second) => First.GetByLoopAddress().CompareTo(Second.GetByLoopAddress()));
+            _Devices.Sort((First, Second) => First.GetLoopAddressKey().CompareTo(Second.GetLoopAddressKey()));
         }
 
         /// <summary>
@@ -536,7 +536,7 @@ namespace Fusion_Path_Estimator
 
         private static IEnumerable<TELLERABasicDevice> InOrder(IEnumerable<TELLERABasicDevice> Devices, bool Sorted)
         {
-            return Sorted ? Devices.OrderBy(Device => Device.GetByLoopAddress()) : Devices;
+            return Sorted ? Devices.OrderBy(Device => Device.GetLoopAddressKey()) : Devices;
         }
 
         #endregion

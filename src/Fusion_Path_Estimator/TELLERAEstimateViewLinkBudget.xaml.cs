@@ -1077,7 +1077,7 @@ namespace Fusion_Path_Estimator
         Y = 10
       };
 
-      foreach (TELLERAEstViewDeviceNew EVD in _EstimateViewDevices.OrderBy(parent => parent.Device.GetByLoopAddress()))
+      foreach (TELLERAEstViewDeviceNew EVD in _EstimateViewDevices.OrderBy(parent => parent.Device.GetLoopAddressKey()))
       {
         if (EVD.Device.IsAParentDeviceType)
         {
