@@ -13,7 +13,6 @@ using System.Windows;
 using System.Windows.Media.Imaging;
 using System.Xml;
 using static Fusion_Path_Estimator.MainWindow;
-using System.Text;
 using static System.Text.RegularExpressions.Regex;
 using static System.Text.RegularExpressions.RegexOptions;
 
@@ -447,9 +446,6 @@ namespace CaldaTia
 		/// </summary>
 		public TELLERAException SetParentDevice(TELLERABasicDevice ParentDevice)
 		{
-			string name = this.GetType().ToString();
-
-
 			// Unhooking the previous parent first keeps a replaced parent from redirecting this
 			// device later.
 			if (_ParentDevice != null)
@@ -813,11 +809,9 @@ namespace CaldaTia
 			uint thePointNumber = PointNumber;
 			bool PointTextChanged = false;
 			String OrigPointText = null;
-			new UTF8Encoding();
 
 			// remove padding
 			TheText = TheText.TrimEnd(Convert.ToChar(" "));
-			TELLERADeviceAttribute dev_info = (TELLERADeviceAttribute)(GetAttributes());
 			// Text is compared after trailing spaces are trimmed, so padding alone never counts as
 			// a change.
 			if (thePointNumber >= NumberOfLocationPoints)
@@ -1199,12 +1193,6 @@ namespace CaldaTia
 		{
 			String attrib;
 			String ZoneID = null;
-			String DeviceDesc;
-
-			DeviceDesc = GetType().ToString().Replace("CaldaTia.", "");
-
-
-			TELLERADeviceAttribute DeviceInfo = (TELLERADeviceAttribute)GetAttributes();
 
 
 
