@@ -20,12 +20,12 @@ namespace Fusion_Path_Estimator.Properties
                 // GetCultureInfo returns a cached read-only instance and throws
                 // CultureNotFoundException for an unknown name, so every code here must be one the
                 // runtime recognises.
-                CultureInfo LLCI_ThisCI = CultureInfo.GetCultureInfo("en-GB");
+                CultureInfo Culture = CultureInfo.GetCultureInfo("en-GB");
                 // NativeName is the language's name written in that language, so each entry reads
                 // correctly to its own speakers whatever the current UI culture. Title-casing uses
                 // that culture's own TextInfo so its casing rules apply, and words already in
                 // capitals are left unchanged.
-                return LLCI_ThisCI.TextInfo.ToTitleCase(LLCI_ThisCI.NativeName);
+                return Culture.TextInfo.ToTitleCase(Culture.NativeName);
             }
         }
 
@@ -36,8 +36,8 @@ namespace Fusion_Path_Estimator.Properties
         {
             get
             {
-                CultureInfo LLCI_ThisCI = CultureInfo.GetCultureInfo("fr-FR");
-                return LLCI_ThisCI.TextInfo.ToTitleCase(LLCI_ThisCI.NativeName);
+                CultureInfo Culture = CultureInfo.GetCultureInfo("fr-FR");
+                return Culture.TextInfo.ToTitleCase(Culture.NativeName);
             }
         }
 
@@ -51,8 +51,8 @@ namespace Fusion_Path_Estimator.Properties
                 // A neutral code such as "es" gives the bare language name, while a region code
                 // such as "fr-FR" adds the region in brackets; that is how the two Dutch and two
                 // French entries stay distinct.
-                CultureInfo LLCI_ThisCI = CultureInfo.GetCultureInfo("es");
-                return LLCI_ThisCI.TextInfo.ToTitleCase(LLCI_ThisCI.NativeName);
+                CultureInfo Culture = CultureInfo.GetCultureInfo("es");
+                return Culture.TextInfo.ToTitleCase(Culture.NativeName);
             }
         }
 
@@ -63,8 +63,8 @@ namespace Fusion_Path_Estimator.Properties
         {
             get
             {
-                CultureInfo LLCI_ThisCI = CultureInfo.GetCultureInfo("sv");
-                return LLCI_ThisCI.TextInfo.ToTitleCase(LLCI_ThisCI.NativeName);
+                CultureInfo Culture = CultureInfo.GetCultureInfo("sv");
+                return Culture.TextInfo.ToTitleCase(Culture.NativeName);
             }
         }
 
@@ -75,8 +75,8 @@ namespace Fusion_Path_Estimator.Properties
         {
             get
             {
-                CultureInfo LLCI_ThisCI = CultureInfo.GetCultureInfo("nl-NL");
-                return LLCI_ThisCI.TextInfo.ToTitleCase(LLCI_ThisCI.NativeName);
+                CultureInfo Culture = CultureInfo.GetCultureInfo("nl-NL");
+                return Culture.TextInfo.ToTitleCase(Culture.NativeName);
             }
         }
 
@@ -87,8 +87,8 @@ namespace Fusion_Path_Estimator.Properties
         {
             get
             {
-                CultureInfo LLCI_ThisCI = CultureInfo.GetCultureInfo("de");
-                return LLCI_ThisCI.TextInfo.ToTitleCase(LLCI_ThisCI.NativeName);
+                CultureInfo Culture = CultureInfo.GetCultureInfo("de");
+                return Culture.TextInfo.ToTitleCase(Culture.NativeName);
             }
         }
 
@@ -100,8 +100,8 @@ namespace Fusion_Path_Estimator.Properties
             get
             {
                 // "nn" selects Norwegian Nynorsk; Bokmål would be "nb".
-                CultureInfo LLCI_ThisCI = CultureInfo.GetCultureInfo("nn");
-                return LLCI_ThisCI.TextInfo.ToTitleCase(LLCI_ThisCI.NativeName);
+                CultureInfo Culture = CultureInfo.GetCultureInfo("nn");
+                return Culture.TextInfo.ToTitleCase(Culture.NativeName);
             }
         }
 
@@ -112,8 +112,8 @@ namespace Fusion_Path_Estimator.Properties
         {
             get
             {
-                CultureInfo LLCI_ThisCI = CultureInfo.GetCultureInfo("da");
-                return LLCI_ThisCI.TextInfo.ToTitleCase(LLCI_ThisCI.NativeName);
+                CultureInfo Culture = CultureInfo.GetCultureInfo("da");
+                return Culture.TextInfo.ToTitleCase(Culture.NativeName);
             }
         }
 
@@ -124,8 +124,8 @@ namespace Fusion_Path_Estimator.Properties
         {
             get
             {
-                CultureInfo LLCI_ThisCI = CultureInfo.GetCultureInfo("it");
-                return LLCI_ThisCI.TextInfo.ToTitleCase(LLCI_ThisCI.NativeName);
+                CultureInfo Culture = CultureInfo.GetCultureInfo("it");
+                return Culture.TextInfo.ToTitleCase(Culture.NativeName);
             }
         }
 
@@ -136,8 +136,8 @@ namespace Fusion_Path_Estimator.Properties
         {
             get
             {
-                CultureInfo LLCI_ThisCI = CultureInfo.GetCultureInfo("nl-BE");
-                return LLCI_ThisCI.TextInfo.ToTitleCase(LLCI_ThisCI.NativeName);
+                CultureInfo Culture = CultureInfo.GetCultureInfo("nl-BE");
+                return Culture.TextInfo.ToTitleCase(Culture.NativeName);
             }
         }
 
@@ -148,8 +148,8 @@ namespace Fusion_Path_Estimator.Properties
         {
             get
             {
-                CultureInfo LLCI_ThisCI = CultureInfo.GetCultureInfo("pl");
-                return LLCI_ThisCI.TextInfo.ToTitleCase(LLCI_ThisCI.NativeName);
+                CultureInfo Culture = CultureInfo.GetCultureInfo("pl");
+                return Culture.TextInfo.ToTitleCase(Culture.NativeName);
             }
         }
 
@@ -160,8 +160,8 @@ namespace Fusion_Path_Estimator.Properties
         {
             get
             {
-                CultureInfo LLCI_ThisCI = CultureInfo.GetCultureInfo("pt-PT");
-                return LLCI_ThisCI.TextInfo.ToTitleCase(LLCI_ThisCI.NativeName);
+                CultureInfo Culture = CultureInfo.GetCultureInfo("pt-PT");
+                return Culture.TextInfo.ToTitleCase(Culture.NativeName);
             }
         }
 
@@ -172,8 +172,8 @@ namespace Fusion_Path_Estimator.Properties
         {
             get
             {
-                CultureInfo LLCI_ThisCI = CultureInfo.GetCultureInfo("fi");
-                return LLCI_ThisCI.TextInfo.ToTitleCase(LLCI_ThisCI.NativeName);
+                CultureInfo Culture = CultureInfo.GetCultureInfo("fi");
+                return Culture.TextInfo.ToTitleCase(Culture.NativeName);
             }
         }
 
@@ -184,8 +184,8 @@ namespace Fusion_Path_Estimator.Properties
         {
             get
             {
-                CultureInfo LLCI_ThisCI = CultureInfo.GetCultureInfo("fr-BE");
-                return LLCI_ThisCI.TextInfo.ToTitleCase(LLCI_ThisCI.NativeName);
+                CultureInfo Culture = CultureInfo.GetCultureInfo("fr-BE");
+                return Culture.TextInfo.ToTitleCase(Culture.NativeName);
             }
         }
     }
