@@ -1681,15 +1681,15 @@ namespace Fusion_Path_Estimator
          }
 
          ModalDialog md = new ModalDialog(UserMessage, mbb, Heading,
-                                          new ModalDialog.ResultDelegate(Mlmd_OnClick), true, null);
+                                          new ModalDialog.ResultDelegate(UserResponse_OnClick), true, null);
 
-         // Returns whatever Mlmd_OnClick has set by the time the ModalDialog constructor returns.
+         // Returns whatever UserResponse_OnClick has set by the time the ModalDialog constructor returns.
          return MBResult;
          
 
       }
 
-      private void Mlmd_OnClick(ModalDialog Owner, ModalDialog.DialogResultValue Result)
+      private void UserResponse_OnClick(ModalDialog Owner, ModalDialog.DialogResultValue Result)
       {
          switch (Result)
          {
