@@ -71,11 +71,11 @@ namespace Fusion_Path_Estimator
 
         #region Property: TELLERAMenu
 
-        private static MenuStructure telleRaMenu = new MenuStructure();
+        private static MenuStructure _TELLERAMenu = new MenuStructure();
         public static MenuStructure TELLERAMenu
         {
-            get { return telleRaMenu; }
-            set { telleRaMenu = value; }
+            get { return _TELLERAMenu; }
+            set { _TELLERAMenu = value; }
         }
         #endregion
 
