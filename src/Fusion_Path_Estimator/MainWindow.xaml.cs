@@ -1174,8 +1174,7 @@ namespace Fusion_Path_Estimator
 
             NotificationWorkArea.Children.Add(DialogBox);
 
-            System.Windows.Media.Brush b = System.Windows.Media.Brushes.Transparent;
-            NotificationArea.Background = b;
+            NotificationArea.Background = System.Windows.Media.Brushes.Transparent;
 
         }
 
