@@ -12,7 +12,7 @@ using System.Timers;
 namespace Fusion_Path_Estimator
 {
     /// <summary>
-    /// Interaction logic for TELLERAButton2wpf.xaml
+    /// Interaction logic for TELLERAButton2.xaml
     /// </summary>
     public partial class TELLERAButton2 : UserControl
     {
