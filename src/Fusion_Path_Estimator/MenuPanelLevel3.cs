@@ -40,7 +40,7 @@ namespace Fusion_Path_Estimator
                 button.IconImage = item.Image;
                 // Set after IconImage, whose setter clears GreyedOut.
                 button.GreyedOut = !item.Enabled;
-                button.ButttonText = item.Description;
+                button.ButtonText = item.Description;
                 button.HighLiteImage = item.TheHighLiteButton;
                 button.SelectedImage = item.TheSelectedButton;
                 button.HighLitedSelectedImage = item.TheHighLitedSelectedButton;

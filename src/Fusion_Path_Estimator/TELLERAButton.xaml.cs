@@ -325,7 +325,7 @@ namespace Fusion_Path_Estimator
         }
 
 
-        public string ButttonText
+        public string ButtonText
         {
             get
             {

@@ -126,16 +126,16 @@ namespace Fusion_Path_Estimator
         {
             // Works on a copy so the source bytes stay unchanged and can be tinted again in
             // another colour.
-            byte[] DummyArray = new byte[SourceImage.BaseData.Length];
-            SourceImage.BaseData.CopyTo(DummyArray, 0);
-            for (int counter = 0; counter < DummyArray.Length; counter += 4)
+            byte[] newbytes = new byte[SourceImage.BaseData.Length];
+            SourceImage.BaseData.CopyTo(newbytes, 0);
+            for (int counter = 0; counter < newbytes.Length; counter += 4)
             {
-                DummyArray[counter] = B;
-                DummyArray[counter + 1] = G;
-                DummyArray[counter + 2] = R;
+                newbytes[counter] = B;
+                newbytes[counter + 1] = G;
+                newbytes[counter + 2] = R;
             }
             target = new WriteableBitmap(SourceImage.BasePixelWidth, SourceImage.BasePixelHeight, SourceImage.BaseDpiX, SourceImage.BaseDpiY, SourceImage.BaseFormat, null);
-            target.WritePixels(new Int32Rect(0, 0, SourceImage.BasePixelWidth, SourceImage.BasePixelHeight), DummyArray, SourceImage.stride, 0);
+            target.WritePixels(new Int32Rect(0, 0, SourceImage.BasePixelWidth, SourceImage.BasePixelHeight), newbytes, SourceImage.stride, 0);
         }
 
         public BitmapSource IconImage
