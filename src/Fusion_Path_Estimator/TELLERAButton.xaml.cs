@@ -123,10 +123,7 @@ namespace Fusion_Path_Estimator
             set
             {
                 _Colour = value;
-                byte r = value.R;
-                byte grn = value.G;
-                byte blu = value.B;
-                RenderImage(BaseImageDetails, out WriteableBitmap wb, r, grn, blu);
+                RenderImage(BaseImageDetails, out WriteableBitmap wb, value.R, value.G, value.B);
                 BackgroundImage.Source = wb;
             }
         }

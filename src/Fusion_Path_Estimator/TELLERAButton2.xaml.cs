@@ -57,13 +57,10 @@ namespace Fusion_Path_Estimator
             set
             {
                 _Colour = value;
-                byte R = value.R;
-                byte G = value.G;
-                byte B = value.B;
                 WriteableBitmap TempImage;
                 // Re-renders from the shared static base, so a base image set through another
                 // button changes the shape used here.
-                RenderImage(BaseImageDetails, out TempImage, R, G, B);
+                RenderImage(BaseImageDetails, out TempImage, value.R, value.G, value.B);
                 BackgroundImage.Source = TempImage;
             }
         }
