@@ -415,7 +415,7 @@ namespace Fusion_Path_Estimator
             {
                 BitmapImage _BackgroundImage = new BitmapImage(new Uri("pack://application:,,,/Graphics\\Start Buttons\\startbutton.png"));
                 BitmapImage _ShineImage = new BitmapImage(new Uri("pack://application:,,,/Graphics\\Start Buttons\\startbutton_overlay1.png"));
-                return CreateImage(TheColour, _BackgroundImage, _ShineImage, null, new Color(), 255);
+                return CreateImage(TheColour, _BackgroundImage, _ShineImage, null, new Color(), No_Opacity);
             }
             catch
             {
