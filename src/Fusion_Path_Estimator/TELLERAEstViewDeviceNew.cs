@@ -302,14 +302,14 @@ namespace Fusion_Path_Estimator
 
 				// The owner must expose a public YScroll taking two doubles, Y first and then X,
 				// or this throws. It runs on every feedback event of a move drag.
-				MethodInfo ttt = TheOwner.GetType().GetMethod("YScroll");
+				MethodInfo yScrollMethod = TheOwner.GetType().GetMethod("YScroll");
 				object[] Args = new object[2];
 				Args[0] = 0;
 				Args[1] = 0;
 				Args[0] = TempAnchorPoint.Y;
 				Args[1] = TempAnchorPoint.X;
 
-				ttt.Invoke(TheOwner, Args);
+				yScrollMethod.Invoke(TheOwner, Args);
 
 			}
 			else
@@ -527,11 +527,11 @@ namespace Fusion_Path_Estimator
 								return;
 
 							// two rlms were swopped
-							if (evd.TheOwner is TELLERAEstimateViewLinkBudget ss)
+							if (evd.TheOwner is TELLERAEstimateViewLinkBudget linkBudgetView)
 							{
 								// After the swap the whole link budget view is rebuilt, which
 								// replaces this tile and the dragged one.
-								ss.TheConfiguration.SwopParent(evd.Device, objectBeingDragged.Device);
+								linkBudgetView.TheConfiguration.SwopParent(evd.Device, objectBeingDragged.Device);
 								MainWindow.TheMainWindow.EnableView(new TELLERAEstimateViewLinkBudget(null, false));
 							}
 							return;
@@ -691,14 +691,14 @@ namespace Fusion_Path_Estimator
 			var source = sender as System.Windows.Controls.Image;
 			if (source != null)
 			{
-				TELLERAEstViewDeviceNew eevd = MainWindow.FindLogicalParent<TELLERAEstViewDeviceNew>(source);
-				if (eevd != null)
+				TELLERAEstViewDeviceNew evd = MainWindow.FindLogicalParent<TELLERAEstViewDeviceNew>(source);
+				if (evd != null)
 				{
 					// RLM tiles are not selected on mouse down, and the event is left unhandled so
 					// it keeps bubbling to the tile.
-					if (eevd.Device.DeviceType.Value == DeviceTypeSettings.RLM)
+					if (evd.Device.DeviceType.Value == DeviceTypeSettings.RLM)
 						return;
-					OnSelected?.Invoke(eevd);
+					OnSelected?.Invoke(evd);
                     UpdateVisuals();
 				}
 				e.Handled = true;
