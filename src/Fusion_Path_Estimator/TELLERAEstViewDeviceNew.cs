@@ -304,8 +304,6 @@ namespace Fusion_Path_Estimator
 				// or this throws. It runs on every feedback event of a move drag.
 				MethodInfo yScrollMethod = TheOwner.GetType().GetMethod("YScroll");
 				object[] Args = new object[2];
-				Args[0] = 0;
-				Args[1] = 0;
 				Args[0] = TempAnchorPoint.Y;
 				Args[1] = TempAnchorPoint.X;
 
