@@ -231,7 +231,7 @@ namespace Fusion_Path_Estimator
     readonly Rectangle BG;
     readonly CaldaTia.TELLERABasicDevice ViewDevice;
     readonly bool OpenDetails;
-    bool Intialised;
+    bool Initialised;
     // With the 40-pixel device image a row is 140 high, the height of a path box, so the box of one
     // row does not cover the text box and plus ring of the box above.
     private const int VERTICAL_INCREMENT = 100;
@@ -558,10 +558,10 @@ namespace Fusion_Path_Estimator
     /// </summary>
     private void TELLERAEstimateView_SizeChanged(object sender, SizeChangedEventArgs e)
     {
-      if (!Intialised)
+      if (!Initialised)
       {
         RebuildDeviceList();
-        Intialised = true;
+        Initialised = true;
       }
       VB1.Width = MainWindow.Workarea_Width;
       VB1.Height = MainWindow.Workarea_Height;
@@ -588,9 +588,9 @@ namespace Fusion_Path_Estimator
         {
           TELLERAEstViewDeviceNew aDevice = (TELLERAEstViewDeviceNew)draggedObject; // get Device from the drag data
           // A device drag must also carry "PosOffset". Unboxing a missing entry throws.
-          var device = (Point)e.Data.GetData("PosOffset"); // DropPos is point where you clicked on dragged device
-          ClientPt.X -= device.X; // take offset into account
-          ClientPt.Y -= device.Y;
+          var DropPos = (Point)e.Data.GetData("PosOffset"); // DropPos is point where you clicked on dragged device
+          ClientPt.X -= DropPos.X; // take offset into account
+          ClientPt.Y -= DropPos.Y;
           ClientPt.X = Math.Max(ClientPt.X, PathLossSettings.SCALE_OFFSET_LOSS + (PathLossSettings.MIN_LOSS * PathLossSettings.SCALE_FACTOR_LOSS));
           // Min is applied after Max, so if the bounds ever cross, the MAX_LOSS position wins.
           ClientPt.X = Math.Min(ClientPt.X, PathLossSettings.SCALE_OFFSET_LOSS + PathLossSettings.MAX_LOSS * PathLossSettings.SCALE_FACTOR_LOSS);
@@ -617,12 +617,12 @@ namespace Fusion_Path_Estimator
 
         var children = new List<UIElement>();
 
-        foreach (var epvd in tempList)
+        foreach (var evd in tempList)
         {
-          EstCanvas.Children.Remove(epvd.econnector);
-          _EstimateViewDevices.Remove(epvd);
-          EstCanvas.Children.Remove(epvd);
-          epvd.Dispose();
+          EstCanvas.Children.Remove(evd.econnector);
+          _EstimateViewDevices.Remove(evd);
+          EstCanvas.Children.Remove(evd);
+          evd.Dispose();
         }
         foreach (var element in EstCanvas.Children)
         {
@@ -1019,13 +1019,13 @@ namespace Fusion_Path_Estimator
     /// </summary>
     public TELLERAException DeleteSelectedDevices()
     {
-      var selectedDevices1 = TheConfiguration.GetDevicesExcludingParents().Cast<CaldaTia.TELLERABasicDevice>().Where(evd => evd.Selected).ToList();
-      if (selectedDevices1.Count > 0)
+      var selectedDevices = TheConfiguration.GetDevicesExcludingParents().Cast<CaldaTia.TELLERABasicDevice>().Where(dev => dev.Selected).ToList();
+      if (selectedDevices.Count > 0)
       {
         if (MainWindow.TheMainWindow.GetUserResponse(Properties.Resources.DeleteAllDevicesConfirmation, Properties.Resources.MessageBox_Confirmation, MessageBoxButton.YesNo) == MessageBoxResult.Yes)
         {
           UiServices.SetBusyState();
-          foreach (var dev in selectedDevices1)
+          foreach (var dev in selectedDevices)
           {
             TheConfiguration.DeleteDevice(dev, false);
           }
