@@ -1019,7 +1019,7 @@ namespace Fusion_Path_Estimator
     /// </summary>
     public TELLERAException DeleteSelectedDevices()
     {
-      var selectedDevices = TheConfiguration.GetDevicesExcludingParents().Cast<CaldaTia.TELLERABasicDevice>().Where(dev => dev.Selected).ToList();
+      var selectedDevices = TheConfiguration.GetDevicesExcludingParents().Where(dev => dev.Selected).ToList();
       if (selectedDevices.Count > 0)
       {
         if (MainWindow.TheMainWindow.GetUserResponse(Properties.Resources.DeleteAllDevicesConfirmation, Properties.Resources.MessageBox_Confirmation, MessageBoxButton.YesNo) == MessageBoxResult.Yes)
@@ -1101,7 +1101,7 @@ namespace Fusion_Path_Estimator
       //if we are viewing a specific device then scroll to it
       if (this.ViewDevice != null)
       {
-        var vdevice = this._EstimateViewDevices.Cast<TELLERAEstViewDeviceNew>().
+        var vdevice = this._EstimateViewDevices.
           Where(evd => evd.Device.IsEqualTo(this.ViewDevice)).FirstOrDefault();
 
         if (vdevice != null)
