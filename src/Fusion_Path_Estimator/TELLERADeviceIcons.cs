@@ -104,7 +104,7 @@ namespace Fusion_Path_Estimator
             }
         }
 
-        public static BitmapImage ScaleImageDownToGoodSize(string InputImageName)
+        public static BitmapImage LoadImage(string InputImageName)
         {
             BitmapImage bi3 = new BitmapImage();
             // BeginInit/EndInit bracket is needed because UriSource is set after construction.
@@ -118,14 +118,14 @@ namespace Fusion_Path_Estimator
         {
             IconDictionary = new Dictionary<IconType, BitmapImage>
             {
-                { IconType.RangeExtender, ScaleImageDownToGoodSize("pack://application:,,,/Graphics\\DeviceIcons\\RLM.png") },
-                { IconType.Callpoint, ScaleImageDownToGoodSize("pack://application:,,,/Graphics\\DeviceIcons\\Call-Point.png") },
-                { IconType.DetectorBase, ScaleImageDownToGoodSize("pack://application:,,,/Graphics\\DeviceIcons\\Smoke-Detector.png") },
-                { IconType.SounderDetectorBase, ScaleImageDownToGoodSize("pack://application:,,,/Graphics\\DeviceIcons\\Combined-Sounder-Detector.png") },
-                { IconType.SounderBase, ScaleImageDownToGoodSize("pack://application:,,,/Graphics\\DeviceIcons\\Sounder.png") },
-                { IconType.DualIOUnit, ScaleImageDownToGoodSize("pack://application:,,,/Graphics\\DeviceIcons\\Dual-IO-Unit.png") },
-                { IconType.RemoteIndicator, ScaleImageDownToGoodSize("pack://application:,,,/Graphics\\DeviceIcons\\Remote-Indicator.png") },
-                { IconType.DoorController, ScaleImageDownToGoodSize("pack://application:,,,/Graphics\\DeviceIcons\\Door-Control.png") },
+                { IconType.RangeExtender, LoadImage("pack://application:,,,/Graphics\\DeviceIcons\\RLM.png") },
+                { IconType.Callpoint, LoadImage("pack://application:,,,/Graphics\\DeviceIcons\\Call-Point.png") },
+                { IconType.DetectorBase, LoadImage("pack://application:,,,/Graphics\\DeviceIcons\\Smoke-Detector.png") },
+                { IconType.SounderDetectorBase, LoadImage("pack://application:,,,/Graphics\\DeviceIcons\\Combined-Sounder-Detector.png") },
+                { IconType.SounderBase, LoadImage("pack://application:,,,/Graphics\\DeviceIcons\\Sounder.png") },
+                { IconType.DualIOUnit, LoadImage("pack://application:,,,/Graphics\\DeviceIcons\\Dual-IO-Unit.png") },
+                { IconType.RemoteIndicator, LoadImage("pack://application:,,,/Graphics\\DeviceIcons\\Remote-Indicator.png") },
+                { IconType.DoorController, LoadImage("pack://application:,,,/Graphics\\DeviceIcons\\Door-Control.png") },
             };
         }
 
