@@ -33,7 +33,7 @@ namespace Fusion_Path_Estimator
         public event ChangePageDelegate? OnPageBackwardEvent;
 
         /// <summary>
-        /// Duct must raise this to cause the parent grid to refresh itself
+        /// Subclasses must raise this to cause the parent grid to refresh itself
         /// </summary>
         public event RefreshViewDelegate? OnRefreshViewEvent;
         #endregion
@@ -49,7 +49,7 @@ namespace Fusion_Path_Estimator
         /// Called by TELLERAMainWindow after constructor, before call to Invalidate() to allow the work area to show relevant to the current project
         /// </summary>
         /// <param name="RequiredProject">The Current project object</param>
-        /// <param name="RequiredConfiguration">The current Airflow Configuration object</param>
+        /// <param name="RequiredConfiguration">The current Configuration object</param>
         public virtual void SetConfiguration(Project RequiredProject, Configuration RequiredConfiguration)
         {
             // The base version always throws, so a subclass that gets configured must override
