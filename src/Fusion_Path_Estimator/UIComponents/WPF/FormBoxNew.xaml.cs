@@ -153,7 +153,7 @@ namespace Fusion_Path_Estimator.UIComponents.WPF
 			// by the main window width over the notification area width. Example: a 1920×1080
 			// window (ratio 1.78) gives 640×426.7 before scaling.
 			double screenaspectratio = 1.5;
-			double iconsize = 1.5;
+			double notificationscale = 1.5;
 			if (MainWindow.TheMainWindow != null)
 				screenaspectratio = MainWindow.TheMainWindow.ActualWidth / MainWindow.TheMainWindow.ActualHeight;
 			double viewboxaspectratio = VB1.Width / VB1.Height;
@@ -161,10 +161,10 @@ namespace Fusion_Path_Estimator.UIComponents.WPF
 			{
 				VB1.Width = MainWindow.TheMainWindow.ActualWidth / (screenaspectratio > 1.5 ? 3 : 2);
 				VB1.Height = VB1.Width / viewboxaspectratio;
-				iconsize = MainWindow.TheMainWindow.ActualWidth / MainWindow.TheMainWindow.NotificationArea.ActualWidth;
+				notificationscale = MainWindow.TheMainWindow.ActualWidth / MainWindow.TheMainWindow.NotificationArea.ActualWidth;
 			}
-			VB1.Height = VB1.Height * iconsize;
-			VB1.Width = VB1.Width * iconsize;
+			VB1.Height = VB1.Height * notificationscale;
+			VB1.Width = VB1.Width * notificationscale;
 			MainWindow.TheMainWindow.RequestOpenNotification(this, null, true);
 		}
 		/// <summary>
@@ -175,18 +175,18 @@ namespace Fusion_Path_Estimator.UIComponents.WPF
 		{
 			for (int x = 0; x < FolderTreeView.Items.Count; x++)
 			{
-				TreeViewItem firstlayerasTVI = (TreeViewItem)FolderTreeView.Items[x];
-				for (int y = 0; y < firstlayerasTVI.Items.Count; y++)
+				TreeViewItem firstlayeritem = (TreeViewItem)FolderTreeView.Items[x];
+				for (int y = 0; y < firstlayeritem.Items.Count; y++)
 				{
-					FolderTreeViewItem secondlayerasTVI = firstlayerasTVI.Items[y] as FolderTreeViewItem;
-					if (secondlayerasTVI != null)
+					FolderTreeViewItem secondlayerfolder = firstlayeritem.Items[y] as FolderTreeViewItem;
+					if (secondlayerfolder != null)
 					{
-						if (secondlayerasTVI.GetType() == typeof(FolderTreeViewItem))
+						if (secondlayerfolder.GetType() == typeof(FolderTreeViewItem))
 						{
-							for (int z = 0; z < secondlayerasTVI.Items.Count; z++)
+							for (int z = 0; z < secondlayerfolder.Items.Count; z++)
 							{
-								if (secondlayerasTVI.Items[z] is FileTreeViewItem thirdlayerasTVI)
-									thirdlayerasTVI.NameWidth = width * 325.0 / 100.0;
+								if (secondlayerfolder.Items[z] is FileTreeViewItem thirdlayerfile)
+									thirdlayerfile.NameWidth = width * 325.0 / 100.0;
 							}
 						}
 					}
@@ -689,14 +689,14 @@ namespace Fusion_Path_Estimator.UIComponents.WPF
 				publicdocuments.IsExpanded = true;
 			}
 
-			TreeViewItem driveslaN = new TreeViewItem
+			TreeViewItem computer = new TreeViewItem
 			{
 				FontSize = 12,
 				Header = "Computer",
 				Name = "Node_" + node_number++
 			};
-			driveslaN.Focusable = false;
-			driveslaN.Selected += DriveSubHeadNode_Selected;
+			computer.Focusable = false;
+			computer.Selected += DriveSubHeadNode_Selected;
 
 			foreach (string drive in drives)
 			{
@@ -753,7 +753,7 @@ namespace Fusion_Path_Estimator.UIComponents.WPF
 
 				if (dinode != null)
 				{
-					driveslaN.Items.Add(dinode);
+					computer.Items.Add(dinode);
 					if (StartFilePath.Contains(dinode.TheDrive) && startNode == null)
 					{
 						startNode = dinode;
@@ -761,8 +761,8 @@ namespace Fusion_Path_Estimator.UIComponents.WPF
 				}
 			}
 
-			DriveTreeView.Items.Add(driveslaN);
-			driveslaN.IsExpanded = true;
+			DriveTreeView.Items.Add(computer);
+			computer.IsExpanded = true;
 			if (startNode != null)
 			{
 				startNode.IsSelected = true;
@@ -887,10 +887,10 @@ namespace Fusion_Path_Estimator.UIComponents.WPF
 						continue;
 				}
 
-				var picecs = pathSegments[i].Trim().Split(delimiters1);
-				for (int j = 0; j < picecs.Length; j++)
+				var pieces = pathSegments[i].Trim().Split(delimiters1);
+				for (int j = 0; j < pieces.Length; j++)
 				{
-					var driveletter = picecs[j];
+					var driveletter = pieces[j];
 
 					try
 					{
