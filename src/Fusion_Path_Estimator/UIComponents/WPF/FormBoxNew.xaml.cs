@@ -777,7 +777,6 @@ namespace Fusion_Path_Estimator.UIComponents.WPF
 		/// </summary>
 		private void SetCombinedName()
 		{
-			string combinedname;
 			object currentnode = DriveTreeView.SelectedItem;
 			string driveletter = "";
 
@@ -793,8 +792,7 @@ namespace Fusion_Path_Estimator.UIComponents.WPF
 				currentnode = EnumerateCombinedName(currentnode, ref foldername);
 			}
 
-			combinedname = driveletter + foldername;
-			CombinedName.Text = combinedname;
+			CombinedName.Text = driveletter + foldername;
 			FullyQualifiedPath = ConvertPathtoFullPath(CombinedName.Text);
 		}
 
@@ -1706,9 +1704,8 @@ namespace Fusion_Path_Estimator.UIComponents.WPF
 		/// </summary>
 		private static bool IsContainedInRegx(string strA, string strB, bool ignoreCase, bool wholeword)
 		{
-			string tmp = "";
 			RegexOptions options = ignoreCase ? RegexOptions.IgnoreCase : RegexOptions.None;
-			tmp = wholeword ? "\\b" + Regex.Escape(strB) + "\\b" : Regex.Escape(strB);
+			string tmp = wholeword ? "\\b" + Regex.Escape(strB) + "\\b" : Regex.Escape(strB);
 			if (strA != "" && Regex.IsMatch(strA, tmp, options))
 				return true;
 
