@@ -139,7 +139,7 @@ namespace Fusion_Path_Estimator
 			this.LayoutUpdated += Node_LayoutUpdated;
 			PathViewer = new TELLERA_UI_PathView2(TheDevice, this);
 			if (PathViewer != null)
-				PathViewer.RecalulateLoss();
+				PathViewer.RecalculateLoss();
 
 			this.DataContext = Device;
 
@@ -176,7 +176,7 @@ namespace Fusion_Path_Estimator
         private static void PathLengthUpdated(TELLERA_UI_PathView2 pathviewer)
 		{
 			if (pathviewer != null)
-				pathviewer.RecalulateLoss();
+				pathviewer.RecalculateLoss();
 		}
 
 		private void InvokeUpdateVisuals()
@@ -427,7 +427,7 @@ namespace Fusion_Path_Estimator
 		public void RecalculateLoss()
 		{
 			if (PathViewer != null)
-				PathViewer.RecalulateLoss();
+				PathViewer.RecalculateLoss();
 		}
 
 		public Point TempAnchorPoint

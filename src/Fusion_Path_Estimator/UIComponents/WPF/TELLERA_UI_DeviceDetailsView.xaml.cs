@@ -246,15 +246,15 @@ namespace Fusion_Path_Estimator.UIComponents.WPF
             }
         }
 
-        public static readonly DependencyProperty DeviceAddressPropety =
+        public static readonly DependencyProperty DeviceAddressProperty =
             DependencyProperty.Register("DeviceAddress", typeof(string),
                 typeof(TELLERA_UI_DeviceDetailsView), new FrameworkPropertyMetadata("",
                     FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, OnDeviceAddressChanged));
 
         public string DeviceAddress
         {
-            get => (string)GetValue(DeviceAddressPropety);
-            set => SetValue(DeviceAddressPropety, value);
+            get => (string)GetValue(DeviceAddressProperty);
+            set => SetValue(DeviceAddressProperty, value);
         }
 
         private static void OnDeviceAddressChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)

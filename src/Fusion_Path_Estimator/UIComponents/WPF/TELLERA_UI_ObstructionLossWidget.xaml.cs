@@ -43,7 +43,7 @@ public partial class TELLERA_UI_ObstructionLossWidget : UserControl
             {
                 if (row.SelectBox.SelectedIndex < 0) return;
                 _owner.TheDevice.ObstructionLosses._materials[slot] = row.SelectBox.SelectedIndex;
-                _owner.RecalulateLoss();
+                _owner.RecalculateLoss();
             };
             // "-" clears the slot through the selection handler above.
             row.OnButtonClick += (sender, e) =>

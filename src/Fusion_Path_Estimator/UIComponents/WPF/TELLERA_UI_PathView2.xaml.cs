@@ -212,10 +212,10 @@ public partial class TELLERA_UI_PathView2 : UserControl
     private static void OnPathEndChanged(DependencyObject sender,
         DependencyPropertyChangedEventArgs e)
     {
-        var thisContorl = (TELLERA_UI_PathView2)sender;
-        var scaleOffsetCorrected = thisContorl.PathLossSettings.SCALE_OFFSET - thisContorl.PathLossSettings.DEVICE_OFFSET;
+        var thisControl = (TELLERA_UI_PathView2)sender;
+        var scaleOffsetCorrected = thisControl.PathLossSettings.SCALE_OFFSET - thisControl.PathLossSettings.DEVICE_OFFSET;
         var temp = Math.Floor(
-            ((Point)e.NewValue).X - scaleOffsetCorrected / thisContorl.PathLossSettings.SCALE_FACTOR);
+            ((Point)e.NewValue).X - scaleOffsetCorrected / thisControl.PathLossSettings.SCALE_FACTOR);
     }
 
     /// <summary>
@@ -278,12 +278,12 @@ public partial class TELLERA_UI_PathView2 : UserControl
     private static void OnPathLengthChanged(DependencyObject sender,
         DependencyPropertyChangedEventArgs e)
     {
-        var thisContorl = (TELLERA_UI_PathView2)sender;
+        var thisControl = (TELLERA_UI_PathView2)sender;
         // Mirrors the new length into the text box and the device, then queues a loss
         // recalculation.
-        thisContorl.EstPath.Text = thisContorl.PathLength.ToString();
-        thisContorl.TheDevice.EstCoords.PathLength = thisContorl.PathLength;
-        thisContorl.RecalulateLoss();
+        thisControl.EstPath.Text = thisControl.PathLength.ToString();
+        thisControl.TheDevice.EstCoords.PathLength = thisControl.PathLength;
+        thisControl.RecalculateLoss();
     }
 
     /// <summary>
@@ -491,7 +491,7 @@ public partial class TELLERA_UI_PathView2 : UserControl
         DetailsView.SetBinding(TELLERA_UI_DeviceDetailsView.ValidZonesProperty, new Binding("ValidZones"));
         DetailsView.SetBinding(TELLERA_UI_DeviceDetailsView.SelectedAddressProperty, new Binding("BaseAddress"));
         DetailsView.SetBinding(TELLERA_UI_DeviceDetailsView.ValidAddressesProperty, new Binding("ValidAddresses"));
-        DetailsView.SetBinding(TELLERA_UI_DeviceDetailsView.DeviceAddressPropety, new Binding("DeviceAddress"));
+        DetailsView.SetBinding(TELLERA_UI_DeviceDetailsView.DeviceAddressProperty, new Binding("DeviceAddress"));
 
         // Each of these replaces the earlier DataContext binding on the same property. Loop,
         // address and zone therefore track _theEvDev, not the device.
@@ -534,7 +534,7 @@ public partial class TELLERA_UI_PathView2 : UserControl
     }
 
 
-    public void RecalulateLoss()
+    public void RecalculateLoss()
     {
         // Deferred through the dispatcher so the recalculation runs after the current property
         // change completes. Every call queues its own run.
