@@ -20,13 +20,13 @@ namespace Fusion_Path_Estimator.UIComponents.WPF
         {
             InitializeComponent();
 
-            double slantwidth = 1.5;
+            double screenaspectratio = 1.5;
             double physwidth = 1.5;
 
             // First we're going to fudge some sizing
             if (MainWindow.TheMainWindow != null)
             {
-                slantwidth = MainWindow.TheMainWindow.ActualWidth / MainWindow.TheMainWindow.ActualHeight;
+                screenaspectratio = MainWindow.TheMainWindow.ActualWidth / MainWindow.TheMainWindow.ActualHeight;
             }
 
             // We want to fit the box to 1/5th the screen width (1/2.5 for narrow windows)
@@ -38,7 +38,7 @@ namespace Fusion_Path_Estimator.UIComponents.WPF
                 // Wide windows (aspect above 1.5) get a fifth of the width and others two fifths.
                 // Example: 1920x1080 is about 1.78, so the box becomes 384 wide and 384 /
                 // (320/240) = 288 high.
-                VB1.Width = MainWindow.TheMainWindow.ActualWidth / (slantwidth > 1.5 ? 5.0 : 2.5);
+                VB1.Width = MainWindow.TheMainWindow.ActualWidth / (screenaspectratio > 1.5 ? 5.0 : 2.5);
                 VB1.Height = VB1.Width / ratio;
                 // Check physical width ratio
                 physwidth = MainWindow.TheMainWindow.ActualWidth /

@@ -117,14 +117,14 @@ namespace Fusion_Path_Estimator.UIComponents.WPF
 
             // The clicked item is found by its header text, so each Name should be unique; with
             // duplicates the first entry wins.
-            var ll = Languages.Where(dev => dev.Name == (string)((MenuItem)sender).Header).ToList()[0].LanguageCultureDef;
+            var culture = Languages.Where(lan => lan.Name == (string)((MenuItem)sender).Header).ToList()[0].LanguageCultureDef;
 
-            TextInfo ti = ll.TextInfo;
+            TextInfo ti = culture.TextInfo;
 
-            LanguageIcon.ToolTip = ti.ToTitleCase(ll.NativeName);
+            LanguageIcon.ToolTip = ti.ToTitleCase(culture.NativeName);
 
 
-            Thread.CurrentThread.CurrentUICulture = ll;
+            Thread.CurrentThread.CurrentUICulture = culture;
             
             // The thread culture changes either way, but the main window is updated and listeners
             // are notified only when the main window exists.
