@@ -19,7 +19,7 @@ using Timer = System.Timers.Timer;
 namespace Fusion_Path_Estimator.UIComponents.WPF;
 
 /// <summary>
-/// Interaction logic for PathView2.xaml
+/// Interaction logic for TELLERA_UI_PathView2.xaml
 /// </summary>
 public partial class TELLERA_UI_PathView2 : UserControl
 {
