@@ -140,11 +140,10 @@ public partial class TELLERA_UI_PathView2 : UserControl
         }
 
         this.PlusRing.Source = new BitmapImage(new Uri("pack://application:,,,/Graphics\\Images\\plus_ring.png"));
-        var theText = new ToolTip
+        this.PlusRing.ToolTip = new ToolTip
         {
             Content = Fusion_Path_Estimator.Properties.Resources.PathEstimateHint
         };
-        this.PlusRing.ToolTip = theText;
         Ellipses.OnClick += Ellipses_OnClick;
     }
 
