@@ -9,7 +9,7 @@ using System.Windows.Media;
 namespace Fusion_Path_Estimator.UIComponents.WPF;
 
 /// <summary>
-/// Interaction logic for MessageBox.xaml
+/// Interaction logic for TELLERAMessageBox.xaml
 /// </summary>
 public partial class TELLERAMessageBox : UserControl
 {
