@@ -36,7 +36,7 @@ namespace Fusion_Path_Estimator {
         /// Stored in upper case with the invariant culture, and appended to every name the user
         /// types.
         /// </summary>
-        private string ConfigFileExtention = new FileType(FileTypes.ConfigurationData).Extension.ToUpper(CultureInfo.InvariantCulture);
+        private string ConfigFileExtension = new FileType(FileTypes.ConfigurationData).Extension.ToUpper(CultureInfo.InvariantCulture);
         private string OldFilePath;
         private string OldProjectName;
         /// <summary>
@@ -247,7 +247,7 @@ namespace Fusion_Path_Estimator {
                         _ = new ModalDialog("\"" + NewFilename + "\" " + InvalidFileName_Text, InvalidFileName_Header);
                         return false;
                     }
-                    TheConfig.ConfigFilename = NewFilename + ConfigFileExtention;
+                    TheConfig.ConfigFilename = NewFilename + ConfigFileExtension;
                 } else {
                     return (false);
                 }
@@ -262,7 +262,7 @@ namespace Fusion_Path_Estimator {
                 string DefaultFilename = Path.GetFileNameWithoutExtension(TheConfig.ConfigFilename);
                 _ = new TELLERANewFilenameDialog(NewFileName_Text, TELLERANewFilenameDialog.DialogButtons.OKCancel, OnNewFilenameClick, DefaultFilename, "", true);
                 if (NewFilename != null && NewFilename != "" && NewFilename != "Cancel") {
-                    TheConfig.ConfigFilename = NewFilename + ConfigFileExtention;
+                    TheConfig.ConfigFilename = NewFilename + ConfigFileExtension;
                 } else {
                     return (false);
                 }
@@ -469,7 +469,7 @@ namespace Fusion_Path_Estimator {
                 }
                 if (NewFilename != null && NewFilename != "") {
                     try {
-                        if ((NewFilename + ConfigFileExtention).IndexOfAny(Path.GetInvalidFileNameChars()) >= 0) {
+                        if ((NewFilename + ConfigFileExtension).IndexOfAny(Path.GetInvalidFileNameChars()) >= 0) {
                             throw new Exception(ErrorMessage_InvalidName);
                         }
                     } catch (Exception Ex) {
@@ -477,7 +477,7 @@ namespace Fusion_Path_Estimator {
                         _ = new TELLERAMessageBox(ErrorMessage_025 + ": " + Ex.Message, ErrorMessage_000);
                         return false;
                     }
-                    NewName = NewFilename + ConfigFileExtention;
+                    NewName = NewFilename + ConfigFileExtension;
                     IsNewName = true;
                 } else {
                     return false;
@@ -493,7 +493,7 @@ namespace Fusion_Path_Estimator {
                 }
                 if (NewFilename != null && NewFilename != "") {
                     try {
-                        if ((NewFilename + ConfigFileExtention).IndexOfAny(Path.GetInvalidFileNameChars()) >= 0) {
+                        if ((NewFilename + ConfigFileExtension).IndexOfAny(Path.GetInvalidFileNameChars()) >= 0) {
                             throw new Exception(ErrorMessage_InvalidName);
                         }
                     } catch (Exception Ex) {
@@ -501,7 +501,7 @@ namespace Fusion_Path_Estimator {
                         _ = new TELLERAMessageBox(ErrorMessage_025 + ": " + Ex.Message, ErrorMessage_000);
                         return false;
                     }
-                    NewName = NewFilename + ConfigFileExtention;
+                    NewName = NewFilename + ConfigFileExtension;
                     IsNewName = true;
                 } else {
                     return false;
