@@ -596,7 +596,7 @@ namespace Fusion_Path_Estimator
             // Check if the touch point is within the control's bounds
             if (controlBounds.Contains(touchPoint.Position))
             {
-                UserControl_MouseLeftButtonUp(this, new MouseButtonEventArgs(Mouse.PrimaryDevice, e.Timestamp, MouseButton.Left));
+                UserControl_MouseLeftButtonUp(this, new MouseButtonEventArgs(Mouse.PrimaryDevice, e.Timestamp, MouseButton.Left) { RoutedEvent = UIElement.MouseLeftButtonUpEvent });
             }
 
             // Capture is released whether or not the lift was inside the bounds.
